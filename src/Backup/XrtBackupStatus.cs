@@ -62,8 +62,8 @@ namespace XrtConfigurationTool.Backup
             if (netCon.Con.MsgBuilder.IsI18N)
             {
               if (!this.netCon.ConfigurationManager.LoadXrtConfigAndI18NUsers(tokenSource.Token,
-                                                                              ref this.xrtConfig,
-                                                                              ref this.xrtI18NClientFile))
+                                                                              out this.xrtConfig,
+                                                                              out this.xrtI18NClientFile))
               {
                 // Any failed load nulls the whole result, so a backup is never built with
                 // controller data but no gateway data.
@@ -76,8 +76,8 @@ namespace XrtConfigurationTool.Backup
             else
             {
               if (!this.netCon.ConfigurationManager.LoadXrtConfigAndLegacyClients(tokenSource.Token, 
-                                                                                  ref this.xrtConfig,
-                                                                                  ref this.xrtLegacyClientFile))
+                                                                                  out this.xrtConfig,
+                                                                                  out this.xrtLegacyClientFile))
               {
                 ret = null;
                 this.xrtConfig       = null;

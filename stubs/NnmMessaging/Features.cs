@@ -1,0 +1,43 @@
+// Stand-in for the maker's NnmMessaging library: the device-info cache that keeps the last
+// logged-in site's details on disk, so the Features window can show them while disconnected.
+using System.IO;
+using NnmMessaging.Connections;
+
+namespace NnmMessaging.Features.Disconnected
+{
+    public class CpDeviceInfo
+    {
+        public int SiteId { get; set; }
+        public ulong NtiVersion { get; set; }
+        public string BuildVersion { get; set; }
+    }
+
+    public class CpDeviceInfoCache
+    {
+        public CpDeviceInfoCache(string path)
+        {
+            OutputFolder = path;
+        }
+
+        public string OutputFolder { get; }
+
+        public string CacheFile => Path.Combine(OutputFolder, "DeviceInfo.xml");
+
+        public void AddDeviceInfo(NtiNetConnection netCon)
+        {
+            Directory.CreateDirectory(OutputFolder);
+            File.WriteAllText(CacheFile, NtiNetMsg.ToXml(new CpDeviceInfo
+            {
+                SiteId = netCon.SiteInfoCache.SiteId,
+                NtiVersion = netCon.SiteInfoCache.NtiVersion,
+                BuildVersion = netCon.BuildVersion
+            }));
+        }
+
+        /// <summary>The last cached site, or null when none was cached.</summary>
+        public CpDeviceInfo GetLastDeviceInfo()
+        {
+            return File.Exists(CacheFile) ? NtiNetMsg.FromXml<CpDeviceInfo>(File.ReadAllText(CacheFile)) : null;
+        }
+    }
+}
