@@ -1,6 +1,7 @@
 // Stand-in for the maker's CPFormsControlsLib: connection dialogs (serial, socket) and the login dialog.
 using System;
 using System.Collections.Generic;
+using System.IO.Ports;
 using System.Windows.Forms;
 using NnmMessaging.auth;
 using NnmMessaging.Connections;
@@ -14,6 +15,8 @@ namespace CPFormsControlsLib.Connect
     public class SerialConnectForm : Form
     {
         private readonly NtiNetMsgBuilder msgBuilder;
+        private readonly ComboBox cbPort = new ComboBox();
+        private readonly ComboBox cbBaud = new ComboBox();
 
         /// <summary>The opened connection; null until the dialog succeeds.</summary>
         public NtiConnection con;
@@ -24,6 +27,25 @@ namespace CPFormsControlsLib.Connect
         public SerialConnectForm(NtiNetMsgBuilder msgBuilder)
         {
             this.msgBuilder = msgBuilder;
+            cbPort.Items.AddRange(SerialPort.GetPortNames());
+            cbBaud.Items.AddRange(new object[] { "9600", "19200", "38400", "57600", "115200" });
+            cbBaud.Text = "9600";
+            Dialogs.Layout(this, "Serial Connection", new object[] { "Port:", cbPort, "Baud rate:", cbBaud },
+                Dialogs.Button("&Connect", (s, e) => DoConnect()), Dialogs.Button("Cancel", (s, e) => DialogResult = DialogResult.Cancel));
+        }
+
+        private void DoConnect()
+        {
+            NtiSerialConnectionArgs a = new NtiSerialConnectionArgs { PortName = cbPort.Text.Trim() };
+            NtiSerialConnection c = new NtiSerialConnection(msgBuilder);
+            if (!int.TryParse(cbBaud.Text, out a.BaudRate) || !c.Connect(a))
+            {
+                MessageBox.Show(this, "Could not open " + a.PortName + ".", Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            con = c;
+            args = a;
+            DialogResult = DialogResult.OK;
         }
     }
 
@@ -35,7 +57,8 @@ namespace CPFormsControlsLib.Connect
     public class SocketConnectForm : Form
     {
         private readonly NtiNetMsgBuilder msgBuilder;
-        private readonly int defaultPort;
+        private readonly ComboBox cbHost = new ComboBox();
+        private readonly ComboBox cbPort = new ComboBox();
 
         /// <summary>The opened connection; null until the dialog succeeds.</summary>
         public NtiSocketConnection scon;
@@ -49,21 +72,70 @@ namespace CPFormsControlsLib.Connect
         public SocketConnectForm(NtiNetMsgBuilder msgBuilder, int defaultPort)
         {
             this.msgBuilder = msgBuilder;
-            this.defaultPort = defaultPort;
+            cbPort.Text = defaultPort.ToString();
+            Dialogs.Layout(this, "Socket Connection", new object[] { "Host:", cbHost, "Port:", cbPort },
+                Dialogs.Button("&Connect", (s, e) => DoConnect()), Dialogs.Button("Cancel", (s, e) => DialogResult = DialogResult.Cancel));
+        }
+
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            cbHost.Items.AddRange(autoCompleteIpList.ToArray());
+            cbPort.Items.AddRange(autoCompletePortList.ToArray());
+            if (cbHost.Text == "" && autoCompleteIpList.Count > 0)
+            {
+                cbHost.Text = autoCompleteIpList[autoCompleteIpList.Count - 1];
+            }
+        }
+
+        private void DoConnect()
+        {
+            NtiSocketConnection c = new NtiSocketConnection(msgBuilder);
+            if (!int.TryParse(cbPort.Text, out int port) || !c.Connect(new NtiSocketConnectionArgs { Host = cbHost.Text.Trim(), Port = port }))
+            {
+                MessageBox.Show(this, "Could not connect to " + cbHost.Text + ":" + cbPort.Text + ".", Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            Remember(autoCompleteIpList, cbHost.Text.Trim());
+            Remember(autoCompletePortList, port.ToString());
+            scon = c;
+            DialogResult = DialogResult.OK;
+        }
+
+        private static void Remember(List<string> list, string entry)
+        {
+            list.Remove(entry);
+            list.Add(entry);
         }
     }
 
     /// <summary>
     /// Asks for user name and password. After DialogResult.OK, <see cref="userArgs"/> holds the
-    /// user name and the encrypted passwords.
+    /// user name and the password in its legacy (ASCII) and UTF-8 byte-shift encodings.
     /// </summary>
     public class Login : Form
     {
+        private readonly TextBox txtUser = new TextBox { Text = "admin" };
+        private readonly TextBox txtPassword = new TextBox { UseSystemPasswordChar = true };
+
         /// <summary>The entered credentials; null until the dialog succeeds.</summary>
         public UserArgs userArgs;
 
         public Login()
         {
+            Button ok = Dialogs.Button("OK", (s, e) =>
+            {
+                userArgs = new UserArgs
+                {
+                    Username = txtUser.Text,
+                    EncryptedPasswordLegacy = ByteShift.EncryptPasswordAscii(txtPassword.Text),
+                    EncryptedPassword = ByteShift.EncryptPasswordUtf8(txtPassword.Text)
+                };
+                DialogResult = DialogResult.OK;
+            });
+            Dialogs.Layout(this, "Login", new object[] { "User name:", txtUser, "Password:", txtPassword },
+                ok, Dialogs.Button("Cancel", (s, e) => DialogResult = DialogResult.Cancel));
+            AcceptButton = ok;
         }
     }
 }

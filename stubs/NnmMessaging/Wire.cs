@@ -120,7 +120,7 @@ namespace NnmMessaging.Connections
             {
                 throw new InvalidDataException("Unknown opcode " + opCode);
             }
-            NtiNetMsg msg = (NtiNetMsg)NtiNetMsg.SerializerOf(type).Deserialize(new MemoryStream(payload));
+            NtiNetMsg msg = (NtiNetMsg)NtiNetMsg.SerializerOf(type).Deserialize(new StringReader(Encoding.UTF8.GetString(payload)));
             Array.Copy(head, 2, msg.MessageId.val, 0, 4);
             return msg;
         }

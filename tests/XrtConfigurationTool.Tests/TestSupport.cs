@@ -56,7 +56,7 @@ namespace XrtConfigurationTool.Tests
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(x => x.Visible && x.Modal).ToArray())
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(x => x.Visible && !(x is Main)).ToArray())
                 {
                     if (handler(f))
                     {
@@ -85,6 +85,65 @@ namespace XrtConfigurationTool.Tests
                 {
                     yield return g;
                 }
+            }
+        }
+    }
+
+    /// <summary>Connects a shown Main to a site as a user would.</summary>
+    public static class Session
+    {
+        /// <summary>Answers the socket dialog with the site's address and the login with the password.</summary>
+        public static IDisposable Answers(SiteRunner site, string password = "admin")
+        {
+            return Ui.Answer(f =>
+            {
+                if (f is CPFormsControlsLib.Connect.SocketConnectForm)
+                {
+                    Ui.Field<ComboBox>(f, "cbHost").Text = "127.0.0.1";
+                    Ui.Field<ComboBox>(f, "cbPort").Text = site.Site.Port.ToString();
+                    return Ui.Press(f, "Connect");
+                }
+                if (f is CPFormsControlsLib.Connect.Login)
+                {
+                    Ui.Field<TextBox>(f, "txtPassword").Text = password;
+                    return Ui.Press(f, "OK");
+                }
+                return false;
+            });
+        }
+
+        public static Shown ConnectedMain(SiteRunner site, string password = "admin")
+        {
+            Shown shown = new Shown(new string[0]);
+            using (Answers(site, password))
+            {
+                Ui.Click(shown.Main, "socketToolStripMenuItem");
+                Assert.True(Ui.WaitFor(() => Ui.Field<ToolStripStatusLabel>(shown.Main, "tssSiteNumber").Text != ""), "site details shown");
+            }
+            return shown;
+        }
+    }
+
+    /// <summary>A shown Main, closed as a user closes it (which disconnects) when disposed.</summary>
+    public sealed class Shown : IDisposable
+    {
+        public Shown(string[] args, bool show = true)
+        {
+            Main = new Main(args);
+            if (show && !Main.IsDisposed)
+            {
+                Main.Show();
+            }
+        }
+
+        public Main Main { get; }
+
+        public void Dispose()
+        {
+            if (!Main.IsDisposed)
+            {
+                Main.Close();
+                Main.Dispose();
             }
         }
     }
