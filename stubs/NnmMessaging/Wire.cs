@@ -15,6 +15,15 @@ namespace NnmMessaging
         NNM_ACK = 1, NNM_NAK, NNM_PING, NNM_PONG, NNM_NTI_INFO_REQ, NNM_NTI_INFO_RESP,
         NNM_LOGIN_REQUEST, NNM_LOGIN_RESPONSE, NNM_FILE_GET, NNM_FILE_DATA, NNM_FILE_PUT,
         NNM_REBOOT_REQUEST, NNM_AIR_LOGGER_CLEAR, NNM_SWITCH_CONTROLLER_REQUEST, NNM_SAC_QUERY_CALL_IS_PERMITTED,
+
+        // reboot, configuration, network, firmware: 20-29
+
+        // backup and restore: 30-39
+
+        // settings and site control windows: 40-59
+
+        // logs, alerts and alarms: 60-79
+
         NNM_XRT_CHALLENGE_CONNECT = 100, NNM_XRT_CHALLENGE_REQUEST, NNM_XRT_CHALLENGE_ANSWER,
         NNM_XRT_CHALLENGE_RESPONSE, NNM_XRT_ACCESS_REQUEST, NNM_XRT_ACCESS_RESPONSE,
         NNM_XRT_LOGIN_REQUEST_I18N, NNM_XRT_USER_ROLES_SAVE
@@ -85,11 +94,19 @@ namespace NnmMessaging.Connections
 
         public NtiNetMsgBuilder()
         {
-            Register(typeof(NnmAck), typeof(NnmNak), typeof(NnmPing), typeof(NnmPong), typeof(NnmNtiInfoReq),
-                typeof(NnmNtiInfoResp), typeof(auth.NnmLoginRequest), typeof(auth.NnmLoginResponse),
-                typeof(FileXfer.NnmFileGet), typeof(FileXfer.NnmFileData), typeof(FileXfer.NnmFilePut),
-                typeof(NnmRebootRequest), typeof(NnmAirLoggerClear), typeof(NnmSwitchControllerRequest),
-                typeof(NnmQueryUserWithSiteAllCallEnabled));
+            // Every common message of this library; the XRT-only ones (NNM_XRT_*) are added by the
+            // XRT builder.
+            foreach (Type t in typeof(NtiNetMsg).Assembly.GetTypes())
+            {
+                if (t.IsSubclassOf(typeof(NtiNetMsg)) && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    NtiNetMsg m = (NtiNetMsg)Activator.CreateInstance(t);
+                    if (m.OpCode < (short)NtiOpCodes.NNM_XRT_CHALLENGE_CONNECT)
+                    {
+                        types[m.OpCode] = t;
+                    }
+                }
+            }
         }
 
         public bool IsI18N { get; set; }

@@ -16,7 +16,7 @@ using NnmMessaging.FileXfer;
 
 namespace XrtSite
 {
-    public class Site
+    public partial class Site
     {
         private readonly string stateFile;
         private readonly List<Session> sessions = new List<Session>();
@@ -193,6 +193,15 @@ namespace XrtSite
             }
             lock (st)
             {
+                NtiNetMsg reply = null;
+                HandleMaintenance(s, msg, ref reply);
+                HandleBackup(s, msg, ref reply);
+                HandleSettings(s, msg, ref reply);
+                HandleLogs(s, msg, ref reply);
+                if (reply != null)
+                {
+                    return reply;
+                }
                 switch (msg)
                 {
                     case NnmNtiInfoReq _:
@@ -221,6 +230,15 @@ namespace XrtSite
             }
             return new NnmNak { NakReasonCode = (int)NnmNak.NAK_REASONS.INVALID_REQUEST };
         }
+
+        // Requests of each group of windows, answered in Site.<Group>.cs; reply stays null when not handled.
+        partial void HandleMaintenance(Session s, NtiNetMsg msg, ref NtiNetMsg reply);
+
+        partial void HandleBackup(Session s, NtiNetMsg msg, ref NtiNetMsg reply);
+
+        partial void HandleSettings(Session s, NtiNetMsg msg, ref NtiNetMsg reply);
+
+        partial void HandleLogs(Session s, NtiNetMsg msg, ref NtiNetMsg reply);
 
         private NtiNetMsg Login(Session s, string user, bool passwordOk)
         {
