@@ -4,7 +4,7 @@ using XrtConfigurationTool.Localization;
 
 namespace XrtConfigurationTool
 {
-    static class Program
+    public static class Program
     {
         /// <summary>
         /// The saved language is applied before the main window is built, so its texts come in
@@ -16,7 +16,29 @@ namespace XrtConfigurationTool
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             ProjResourceMgrFact.SetDefaultCulture(XrtCurrentUserSettings.Instance.LangSelMgr.SelectedCulture);
-            Application.Run(new Main(args));
+            Main main = CreateMain(args);
+            if (main != null)
+            {
+                Application.Run(main);
+            }
+        }
+
+        /// <summary>
+        /// The main window, or null when it closed itself while being built: a launch whose
+        /// connection arguments fail to parse closes it in its constructor, and under Mono the
+        /// closed window then fails on setting its title.
+        /// </summary>
+        public static Main CreateMain(string[] args)
+        {
+            try
+            {
+                Main main = new Main(args);
+                return main.IsDisposed ? null : main;
+            }
+            catch (NullReferenceException) when (args.Length > 5)
+            {
+                return null;
+            }
         }
     }
 }

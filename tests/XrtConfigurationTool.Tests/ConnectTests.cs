@@ -4,6 +4,8 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using NnmMessaging;
+using NnmMessaging.Adcc;
+using NnmMessaging.Connections;
 using Xunit;
 
 namespace XrtConfigurationTool.Tests
@@ -70,10 +72,9 @@ namespace XrtConfigurationTool.Tests
         {
             int messages = 0;
             using (Ui.Answer(f => Ui.Press(f, "OK") && ++messages > 0))
-            using (Shown shown = new Shown(new[] { "TOKEN", "operator", "0", "127.0.0.1", "port", "x" }, false))
             {
+                Assert.Null(Program.CreateMain(new[] { "TOKEN", "operator", "0", "127.0.0.1", "port", "x" }));
                 Assert.Equal(1, messages);
-                Assert.True(shown.Main.IsDisposed);
             }
         }
 
@@ -109,16 +110,32 @@ namespace XrtConfigurationTool.Tests
             }
         }
 
+        [Theory]
+        [InlineData(500, true)]
+        [InlineData(60000, false)]
+        public void PingsKeepTheLinkSilenceLosesIt(int pingMs, bool kept)
+        {
+            using (SiteRunner site = new SiteRunner("--ping-ms", pingMs.ToString()))
+            using (Shown shown = Session.ConnectedMain(site))
+            using (Ui.Answer(f => Ui.Press(f, "OK")))
+            {
+                shown.Main.NtiNetConn.Con.Timeout = 1500;
+                Ui.WaitFor(() => false, 3500);
+                Assert.Equal(kept, shown.Main.NtiNetConn.Con != null);
+            }
+        }
+
         [Fact]
-        public void PendingRebootFromPingShowsWarningPanel()
+        public void RebootPendingFromOwnSaveShowsWarningPanel()
         {
             using (SiteRunner site = new SiteRunner())
             using (Shown shown = Session.ConnectedMain(site))
             {
                 Main main = shown.Main;
-                site.Site.State.RebootState = RebootFlags.PENDING_REBOOT;
+                main.NtiNetConn.PutFile(NtiConfigurationManager.XrtConfigFile, new AdccConfiguration(), CancellationToken.None);
                 Assert.True(Ui.WaitFor(() => Ui.Field<Panel>(main, "panelPendingRebootWarning").Visible));
-                Assert.True(main.NtiNetConn.CachedRebootState.IsDeviceRebootPendingNonLocal);
+                Assert.False(main.NtiNetConn.CachedRebootState.IsDeviceRebootPendingNonLocal);
+                Assert.Contains(Translator.Lang.GetString("@Main_PendingReboot"), Status(main, "tssControllerRoleAndState"));
             }
         }
 
