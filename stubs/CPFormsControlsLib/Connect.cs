@@ -57,8 +57,8 @@ namespace CPFormsControlsLib.Connect
     public class SocketConnectForm : Form
     {
         private readonly NtiNetMsgBuilder msgBuilder;
-        private readonly ComboBox cbHost = new ComboBox();
-        private readonly ComboBox cbPort = new ComboBox();
+        private readonly ComboBox cbHost = new ComboBox { AutoCompleteMode = AutoCompleteMode.SuggestAppend, AutoCompleteSource = AutoCompleteSource.ListItems };
+        private readonly ComboBox cbPort = new ComboBox { AutoCompleteMode = AutoCompleteMode.SuggestAppend, AutoCompleteSource = AutoCompleteSource.ListItems };
 
         /// <summary>The opened connection; null until the dialog succeeds.</summary>
         public NtiSocketConnection scon;

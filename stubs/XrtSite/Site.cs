@@ -138,9 +138,15 @@ namespace XrtSite
             }
         }
 
-        /// <summary>Drops every link, counts the reboot, and listens again after RebootMs.</summary>
+        /// <summary>
+        /// Tells every link it is rebooting, then drops them, counts the reboot, and listens again
+        /// after RebootMs.
+        /// </summary>
         public void Reboot()
         {
+            State.RebootState = RebootFlags.REBOOT;
+            PingAll();
+            Thread.Sleep(300);
             lock (State)
             {
                 State.Reboots++;

@@ -110,6 +110,18 @@ namespace XrtConfigurationTool.Tests
             }
         }
 
+        [Fact]
+        public void RebootByAnotherClientDisablesTheMenus()
+        {
+            using (SiteRunner site = new SiteRunner())
+            using (Shown shown = Session.ConnectedMain(site))
+            {
+                site.Site.State.RebootState = RebootFlags.REBOOT;
+                Assert.True(Ui.WaitFor(() => !Ui.Field<ToolStripMenuItem>(shown.Main, "siteControlToolStripMenuItem").Enabled));
+                Assert.True(Ui.Field<Label>(shown.Main, "lblRebootingWarningInfo").Visible);
+            }
+        }
+
         [Theory]
         [InlineData(500, true)]
         [InlineData(60000, false)]
