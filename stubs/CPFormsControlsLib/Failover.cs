@@ -1,20 +1,25 @@
 // Stand-in for the maker's CPFormsControlsLib: the controller IP address (failover network) window.
-using System.Windows.Forms;
 using NnmMessaging.Connections;
 
 namespace CPFormsControlsLib.Failover
 {
-    /// <summary>Network settings of the primary and secondary controllers.</summary>
-    public class FrmControllerIpAddress : Form
+    /// <summary>
+    /// The site's network settings (address, mask, gateway). The site applies saved settings by
+    /// restarting, so a save sets disconnect and closes the window.
+    /// </summary>
+    public class FrmControllerIpAddress : SiteFileForm<NtiNetworkSettings>
     {
-        private readonly NtiNetConnection netCon;
-
         /// <summary>Set when a saved change needs the connection dropped.</summary>
         public bool disconnect;
 
-        public FrmControllerIpAddress(NtiNetConnection netCon)
+        public FrmControllerIpAddress(NtiNetConnection netCon) : base(netCon, NtiNetworkSettings.FileName, "Controller IP Address")
         {
-            this.netCon = netCon;
+        }
+
+        protected override void OnSaved()
+        {
+            disconnect = true;
+            Close();
         }
     }
 }

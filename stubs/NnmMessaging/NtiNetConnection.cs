@@ -211,6 +211,12 @@ namespace NnmMessaging.Connections
             return SaveXrtLegacyClients(token, users);
         }
 
+        /// <summary>Stores the XRT configuration; true when the site restarts itself to apply it.</summary>
+        public bool SaveXrtConfig(CancellationToken token, AdccConfiguration config)
+        {
+            return netCon.Request<NnmXrtConfigSaveResp>(new NnmXrtConfigSave { Config = config }, token).IsSiteRestarting;
+        }
+
         public bool SaveXrtI18NClients(CancellationToken token, EchoUserFileI18N users)
         {
             netCon.PutFile(I18NClientsFile, users, token);

@@ -17,6 +17,7 @@ namespace NnmMessaging
         NNM_REBOOT_REQUEST, NNM_AIR_LOGGER_CLEAR, NNM_SWITCH_CONTROLLER_REQUEST, NNM_SAC_QUERY_CALL_IS_PERMITTED,
 
         // reboot, configuration, network, firmware: 20-29
+        NNM_XRT_CONFIG_SAVE = 20, NNM_XRT_CONFIG_SAVE_RESP = 21, NNM_FIRMWARE_BLOCK = 22,
 
         // backup and restore: 30-39
 

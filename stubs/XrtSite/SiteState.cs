@@ -58,6 +58,7 @@ namespace XrtSite
                 case NtiConfigurationManager.XrtConfigFile: return NtiNetMsg.ToXml(new AdccConfiguration { MaxTalkpaths = AdccNoTalkpaths });
                 case NtiConfigurationManager.I18NClientsFile: return NtiNetMsg.ToXml(new EchoUserFileI18N());
                 case NtiConfigurationManager.LegacyClientsFile: return NtiNetMsg.ToXml(new EchoUserFileLegacy());
+                case NtiNetworkSettings.FileName: return NtiNetMsg.ToXml(new NtiNetworkSettings { IpAddress = "127.0.0.1", SubnetMask = "255.0.0.0", Gateway = "" });
                 default: return null;
             }
         }
