@@ -1,39 +1,95 @@
-// Stand-in for the maker's CPFormsControlsLib: alert/alarm windows (management, notifications, SMTP setup).
-using System.Windows.Forms;
+// Stand-in for the maker's CPFormsControlsLib: alert/alarm windows (management, notifications, SMTP setup),
+// each editing one of the site's named data files.
+using System.Collections.Generic;
+using System.ComponentModel;
 using NnmMessaging.Connections;
 
 namespace CPFormsControlsLib.AlertsAlarms
 {
-    /// <summary>Alerts and alarms management.</summary>
-    public class FrmAlertAlarmManagement : Form
+    public enum AlertAlarmLevel
     {
-        private readonly NtiNetConnection netCon;
+        Alert,
+        Alarm
+    }
 
-        public FrmAlertAlarmManagement(NtiNetConnection netCon)
+    /// <summary>A site condition and whether it raises an alert or an alarm.</summary>
+    public class AlertAlarmRule
+    {
+        public string Condition { get; set; }
+        public AlertAlarmLevel Level { get; set; }
+        public bool Enabled { get; set; }
+    }
+
+    public class AlertAlarmSettings
+    {
+        public bool AlertsEnabled { get; set; }
+        public bool AlarmsEnabled { get; set; }
+        public List<AlertAlarmRule> Rules { get; set; } = new List<AlertAlarmRule>();
+    }
+
+    public class AlertRecipient
+    {
+        public string Name { get; set; }
+        public string EmailAddress { get; set; }
+        public bool SendAlerts { get; set; }
+        public bool SendAlarms { get; set; }
+    }
+
+    public class AlertNotificationSettings
+    {
+        public List<AlertRecipient> Recipients { get; set; } = new List<AlertRecipient>();
+    }
+
+    public class SmtpSettings
+    {
+        public string Server { get; set; }
+        public int Port { get; set; } = 25;
+        public bool UseSsl { get; set; }
+        public string UserName { get; set; }
+        [PasswordPropertyText(true)]
+        public string Password { get; set; }
+        public string SenderAddress { get; set; }
+    }
+
+    /// <summary>A settings window over one of the site's alert/alarm files.</summary>
+    public class AlertsAlarmsForm<T> : SiteFileForm<T> where T : class, new()
+    {
+        public AlertsAlarmsForm(NtiNetConnection netCon, string fileName, string title)
+            : base(netCon, fileName, title)
         {
-            this.netCon = netCon;
+        }
+
+        /// <summary>
+        /// Mono activates a shown MDI child through the parent's MdiChildActivate, where the main
+        /// window's ToolStripManager.RevertMerge throws while nothing is merged; so show without it.
+        /// </summary>
+        protected override bool ShowWithoutActivation => true;
+    }
+
+    /// <summary>Alerts and alarms management.</summary>
+    public class FrmAlertAlarmManagement : AlertsAlarmsForm<AlertAlarmSettings>
+    {
+        public FrmAlertAlarmManagement(NtiNetConnection netCon)
+            : base(netCon, "alerts.management", "Alerts/Alarms Management")
+        {
         }
     }
 
     /// <summary>Alert notification recipients.</summary>
-    public class FrmAlertNotifications : Form
+    public class FrmAlertNotifications : AlertsAlarmsForm<AlertNotificationSettings>
     {
-        private readonly NtiNetConnection netCon;
-
         public FrmAlertNotifications(NtiNetConnection netCon)
+            : base(netCon, "alerts.notifications", "Alert Notifications")
         {
-            this.netCon = netCon;
         }
     }
 
     /// <summary>Mail server settings for alert notifications.</summary>
-    public class FrmSmtpSetup : Form
+    public class FrmSmtpSetup : AlertsAlarmsForm<SmtpSettings>
     {
-        private readonly NtiNetConnection netCon;
-
         public FrmSmtpSetup(NtiNetConnection netCon)
+            : base(netCon, "alerts.smtp", "SMTP Setup")
         {
-            this.netCon = netCon;
         }
     }
 }

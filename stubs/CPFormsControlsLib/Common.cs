@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using NnmMessaging.Localization;
+using NnmMessaging.Util;
 
 namespace CPFormsControlsLib
 {
@@ -96,7 +97,7 @@ namespace CPFormsControlsLib
         event EventHandler<UploadDownloadStateChangedEventArgs> UploadDownloadStateChange;
     }
 
-    /// <summary>The "About" dialog.</summary>
+    /// <summary>The "About" dialog: the program's product name and version.</summary>
     public class AboutForm : Form, IForceClose
     {
         private readonly Form owner;
@@ -104,6 +105,20 @@ namespace CPFormsControlsLib
         public AboutForm(Form owner)
         {
             this.owner = owner;
+            NtiVersion v = NtiVersion.CurrentVersion();
+            string version = v.GetVersionString();
+            if (!v.IsCustomerBuild)
+            {
+                version += "   Build: " + (v.buildNumber != 0 ? v.buildNumber.ToString() : "**DEVELOPER**");
+                version += string.IsNullOrWhiteSpace(v.buildBranch) ? "" : "   Branch: " + v.buildBranch;
+            }
+            string product = owner.GetType().Assembly.GetCustomAttribute<AssemblyProductAttribute>()?.Product;
+            Dialogs.Layout(this, "About " + product, new object[] {
+                null, new Label { Name = "lblProduct", Text = product },
+                null, new Label { Name = "lblVersion", Text = "Version " + version } },
+                Dialogs.Button("OK", (s, e) => Close()));
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MaximizeBox = MinimizeBox = false;
         }
 
         public void ForceClose()

@@ -65,14 +65,41 @@ namespace CPFormsControlsLib.Language
         }
     }
 
-    /// <summary>Lets the user pick the display language.</summary>
+    /// <summary>Lets the user pick the display language: English or an installed language pack.</summary>
     public class LanguageSelectorForm : Form
     {
         private readonly LanguageSelectionManager langSelMgr;
+        private readonly ListBox lstLanguages = new ListBox { Height = 120, DisplayMember = "NativeName" };
 
         public LanguageSelectorForm(LanguageSelectionManager langSelMgr)
         {
             this.langSelMgr = langSelMgr;
+            foreach (CultureInfo c in langSelMgr.AvailableCultures())
+            {
+                lstLanguages.Items.Add(c);
+            }
+            lstLanguages.SelectedItem = lstLanguages.Items.Cast<CultureInfo>()
+                .FirstOrDefault(c => c.Name == langSelMgr.SelectedCulture.Name);
+            Dialogs.Layout(this, "Language", new object[] {
+                null, new Label { Text = "The chosen language applies from the next start.", Height = 20 },
+                null, lstLanguages },
+                Dialogs.Button("&OK", (s, e) => Choose()), Dialogs.Button("&Cancel", (s, e) => Close()));
+        }
+
+        /// <summary>
+        /// Mono activates a shown MDI child through the parent's MdiChildActivate, where the main
+        /// window's ToolStripManager.RevertMerge throws while nothing is merged; so show without it.
+        /// </summary>
+        protected override bool ShowWithoutActivation => true;
+
+        private void Choose()
+        {
+            CultureInfo chosen = lstLanguages.SelectedItem as CultureInfo;
+            if (chosen != null && chosen.Name != langSelMgr.SelectedCulture.Name)
+            {
+                langSelMgr.SelectedCulture = chosen;
+            }
+            Close();
         }
     }
 }
