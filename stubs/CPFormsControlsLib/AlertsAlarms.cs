@@ -58,12 +58,6 @@ namespace CPFormsControlsLib.AlertsAlarms
             : base(netCon, fileName, title)
         {
         }
-
-        /// <summary>
-        /// Mono activates a shown MDI child through the parent's MdiChildActivate, where the main
-        /// window's ToolStripManager.RevertMerge throws while nothing is merged; so show without it.
-        /// </summary>
-        protected override bool ShowWithoutActivation => true;
     }
 
     /// <summary>Alerts and alarms management.</summary>

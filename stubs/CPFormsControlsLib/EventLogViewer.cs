@@ -99,12 +99,6 @@ namespace CPFormsControlsLib.EventLogViewer
                 Dialogs.Button("&Refresh", (s, e) => LoadLog()), Dialogs.Button("&Close", (s, e) => Close()));
         }
 
-        /// <summary>
-        /// Mono activates a shown MDI child through the parent's MdiChildActivate, where the main
-        /// window's ToolStripManager.RevertMerge throws while nothing is merged; so show without it.
-        /// </summary>
-        protected override bool ShowWithoutActivation => true;
-
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);

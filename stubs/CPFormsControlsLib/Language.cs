@@ -86,12 +86,6 @@ namespace CPFormsControlsLib.Language
                 Dialogs.Button("&OK", (s, e) => Choose()), Dialogs.Button("&Cancel", (s, e) => Close()));
         }
 
-        /// <summary>
-        /// Mono activates a shown MDI child through the parent's MdiChildActivate, where the main
-        /// window's ToolStripManager.RevertMerge throws while nothing is merged; so show without it.
-        /// </summary>
-        protected override bool ShowWithoutActivation => true;
-
         private void Choose()
         {
             CultureInfo chosen = lstLanguages.SelectedItem as CultureInfo;

@@ -31,7 +31,7 @@ namespace XrtSite
         public FailoverRole Role { get; set; } = FailoverRole.None;
         public FailoverState State { get; set; } = FailoverState.Active;
         public int AdccNoTalkpaths { get; set; } = 16;
-        public string WindRiverVersion { get; set; } = "VxWorks 6.9";
+        public string WindRiverVersion { get; set; } = "RTOS 6.9";
         public int Reboots { get; set; }
         public RebootFlags RebootState { get; set; }
         public List<SiteFile> Files { get; set; } = new List<SiteFile>();
