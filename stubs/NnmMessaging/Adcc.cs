@@ -115,6 +115,22 @@ namespace NnmMessaging.Adcc
 
     public class EchoUserFileLegacy
     {
+        public EchoUserFileLegacy() { }
+
+        public EchoUserFileLegacy(EchoUserFileI18N i18n)
+        {
+            foreach (EchoUserI18N u in i18n.EchoUserList)
+            {
+                EchoUserList.AddLast(new EchoUserLegacy
+                {
+                    Id = u.Id, Username = u.Username, MaxTalkpaths = u.MaxTalkpaths, UserPassword = u.UserPassword,
+                    IsBillingEnabled = u.IsBillingEnabled, IsNWACEnabled = u.IsNWACEnabled,
+                    IsDataPathRegAuthorized = u.IsDataPathRegAuthorized, IsConfigApiEnabled = u.IsConfigApiEnabled,
+                    GroupTalkpaths = u.GroupTalkpaths, PrivateTalkpaths = u.PrivateTalkpaths
+                });
+            }
+        }
+
         public NtiList<EchoUserLegacy> EchoUserList { get; set; } = new NtiList<EchoUserLegacy>();
     }
 }

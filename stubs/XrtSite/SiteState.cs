@@ -45,7 +45,7 @@ namespace XrtSite
 
         public bool IsI18N => ProtocolVersion >= NtiNetConnection.I18N_PROTOCOL_VERSION;
 
-        /// <summary>A stored file's content; the XRT configuration and empty user lists exist from the start.</summary>
+        /// <summary>A stored file's content; the XRT configuration, empty user lists and empty site files exist from the start.</summary>
         public string GetFile(string name)
         {
             SiteFile f = Files.FirstOrDefault(x => x.Name == name);
@@ -58,6 +58,9 @@ namespace XrtSite
                 case NtiConfigurationManager.XrtConfigFile: return NtiNetMsg.ToXml(new AdccConfiguration { MaxTalkpaths = AdccNoTalkpaths });
                 case NtiConfigurationManager.I18NClientsFile: return NtiNetMsg.ToXml(new EchoUserFileI18N());
                 case NtiConfigurationManager.LegacyClientsFile: return NtiNetMsg.ToXml(new EchoUserFileLegacy());
+                case NtiConfig.FileName: return NtiNetMsg.ToXml(new NtiConfig());
+                case NtiSiteList.FileName: return NtiNetMsg.ToXml(new NtiSiteList());
+                case NtiUnitRecordList.FileName: return NtiNetMsg.ToXml(new NtiUnitRecordList());
                 default: return null;
             }
         }
