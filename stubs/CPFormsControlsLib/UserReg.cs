@@ -1,28 +1,35 @@
 // Stand-in for the maker's CPFormsControlsLib: user registration windows (UserRegForm, SiteAccessPermRegForm).
 using System;
+using System.Threading;
 using System.Windows.Forms;
+using NnmMessaging;
 using NnmMessaging.Connections;
 
 namespace CPFormsControlsLib.UserReg
 {
     /// <summary>
-    /// Lists the site's registered users. Its tool strip (with the search box) is merged into the
-    /// main window's tool strip by the caller.
+    /// Lists the units registered with the site. Its tool strip (with the search box) is merged
+    /// into the main window's tool strip by the caller.
     /// </summary>
     public class UserRegForm : Form, IForceClose
     {
         private readonly NtiNetConnection netCon;
+        private readonly Label lblStatus = new Label { Dock = DockStyle.Bottom };
 
         public UserRegForm(NtiNetConnection netCon)
         {
             this.netCon = netCon;
+            Text = "Users";
 
-            ChildSearchBox = new ToolStripTextBox();
+            ChildSearchBox = new ToolStripTextBox { ToolTipText = "Search" };
             ChildToolStrip = new ToolStrip();
             ChildToolStrip.Items.Add(ChildSearchBox);
-            ChildListUsers = new DataGridView { Dock = DockStyle.Fill };
+            ChildListUsers = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false };
+            ChildListUsers.Columns.Add("UnitId", "Unit ID");
+            ChildListUsers.Columns.Add("Name", "Name");
             Controls.Add(ChildListUsers);
             Controls.Add(ChildToolStrip);
+            Controls.Add(lblStatus);
         }
 
         public ToolStrip ChildToolStrip { get; }
@@ -31,16 +38,31 @@ namespace CPFormsControlsLib.UserReg
 
         public DataGridView ChildListUsers { get; }
 
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            try
+            {
+                NtiUnitRecordList units = netCon.GetFile<NtiUnitRecordList>(NtiUnitRecordList.FileName, CancellationToken.None);
+                foreach (NtiUnitRecord unit in units.Units)
+                {
+                    ChildListUsers.Rows.Add(unit.Id, unit.Name);
+                }
+                lblStatus.Text = units.Units.Count + " registered units";
+            }
+            catch (Exception ex)
+            {
+                lblStatus.Text = "Load failed: " + ex.Message;
+            }
+        }
+
         /// <summary>Shows only the rows with a cell that contains the text (case-insensitive).</summary>
         public void LiveSearch(string text)
         {
             string needle = text ?? string.Empty;
+            ChildListUsers.CurrentCell = null;
             foreach (DataGridViewRow row in ChildListUsers.Rows)
             {
-                if (row.IsNewRow)
-                {
-                    continue;
-                }
                 bool match = needle.Length == 0;
                 foreach (DataGridViewCell cell in row.Cells)
                 {
@@ -59,16 +81,24 @@ namespace CPFormsControlsLib.UserReg
         {
             Close();
         }
+
+        /// <summary>
+        /// The caller takes the search box back from its tool strip in its FormClosed handler,
+        /// which can run after the form's controls are gone, so the box is disposed after it.
+        /// </summary>
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            base.OnFormClosed(e);
+            ChildSearchBox.Dispose();
+        }
     }
 
-    /// <summary>Site access permanent registration.</summary>
-    public class SiteAccessPermRegForm : Form
+    /// <summary>Shows and saves the site's permanent site-access registrations.</summary>
+    public class SiteAccessPermRegForm : SiteFileForm<SiteAccessRegistrationList>
     {
-        private readonly NtiNetConnection netCon;
-
         public SiteAccessPermRegForm(NtiNetConnection netCon)
+            : base(netCon, SiteAccessRegistrationList.FileName, "Site Access Permanent Registration")
         {
-            this.netCon = netCon;
         }
     }
 }

@@ -257,9 +257,10 @@ namespace NnmMessaging.Connections
             con.Send(msg);
         }
 
+        /// <summary>The reply, or null when none came in time or there is no link.</summary>
         public NtiNetMsg SendWait(NtiNetMsg msg)
         {
-            return con.SendWait(msg, Timeout);
+            return con?.SendWait(msg, Timeout);
         }
     }
 }

@@ -34,6 +34,8 @@ namespace XrtSite
         public string WindRiverVersion { get; set; } = "RTOS 6.9";
         public int Reboots { get; set; }
         public RebootFlags RebootState { get; set; }
+        /// <summary>How far the site's clock is from this machine's, as set from the Date/Time window.</summary>
+        public long ClockOffsetTicks { get; set; }
         public List<SiteFile> Files { get; set; } = new List<SiteFile>();
         public List<string> Events { get; set; } = new List<string>();
 
