@@ -82,6 +82,18 @@ namespace NnmMessaging.Adcc
         public string GetBillingString() { return IsBillingEnabled.ToString(); }
 
         public string GetNWACString() { return IsNWACEnabled.ToString(); }
+
+        /// <summary>The same user in the other file format.</summary>
+        public T CopyAs<T>() where T : EchoUser, new()
+        {
+            return new T
+            {
+                Id = Id, Username = Username, MaxTalkpaths = MaxTalkpaths, UserPassword = UserPassword,
+                IsBillingEnabled = IsBillingEnabled, IsNWACEnabled = IsNWACEnabled,
+                IsDataPathRegAuthorized = IsDataPathRegAuthorized, IsConfigApiEnabled = IsConfigApiEnabled,
+                GroupTalkpaths = GroupTalkpaths, PrivateTalkpaths = PrivateTalkpaths
+            };
+        }
     }
 
     public class EchoUserI18N : EchoUser
@@ -100,13 +112,7 @@ namespace NnmMessaging.Adcc
         {
             foreach (EchoUserLegacy u in legacy.EchoUserList)
             {
-                EchoUserList.AddLast(new EchoUserI18N
-                {
-                    Id = u.Id, Username = u.Username, MaxTalkpaths = u.MaxTalkpaths, UserPassword = u.UserPassword,
-                    IsBillingEnabled = u.IsBillingEnabled, IsNWACEnabled = u.IsNWACEnabled,
-                    IsDataPathRegAuthorized = u.IsDataPathRegAuthorized, IsConfigApiEnabled = u.IsConfigApiEnabled,
-                    GroupTalkpaths = u.GroupTalkpaths, PrivateTalkpaths = u.PrivateTalkpaths
-                });
+                EchoUserList.AddLast(u.CopyAs<EchoUserI18N>());
             }
         }
 
@@ -121,13 +127,7 @@ namespace NnmMessaging.Adcc
         {
             foreach (EchoUserI18N u in i18n.EchoUserList)
             {
-                EchoUserList.AddLast(new EchoUserLegacy
-                {
-                    Id = u.Id, Username = u.Username, MaxTalkpaths = u.MaxTalkpaths, UserPassword = u.UserPassword,
-                    IsBillingEnabled = u.IsBillingEnabled, IsNWACEnabled = u.IsNWACEnabled,
-                    IsDataPathRegAuthorized = u.IsDataPathRegAuthorized, IsConfigApiEnabled = u.IsConfigApiEnabled,
-                    GroupTalkpaths = u.GroupTalkpaths, PrivateTalkpaths = u.PrivateTalkpaths
-                });
+                EchoUserList.AddLast(u.CopyAs<EchoUserLegacy>());
             }
         }
 
