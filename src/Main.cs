@@ -877,7 +877,11 @@ namespace XrtConfigurationTool {
         /// is merged into toolStrip1. Other children leave it unmerged.
         /// </summary>
         private void Main_MdiChildActivate(object sender, EventArgs e) {
-            ToolStripManager.RevertMerge(toolStrip1);
+            try {
+                ToolStripManager.RevertMerge(toolStrip1);
+            } catch (ArgumentNullException) {
+                // Mono throws when nothing is merged, where .NET returns false.
+            }
             if (((Form)sender).ActiveMdiChild is UserRegForm) {
                 ToolStripManager.Merge(((UserRegForm)((Form)sender).ActiveMdiChild).ChildToolStrip, toolStrip1);
             }

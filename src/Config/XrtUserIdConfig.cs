@@ -263,6 +263,13 @@ namespace XrtConfigurationTool.Config
                                     }
 
                                     this.Cursor = Cursors.Default;
+
+                                    // UserIdConfig_Shown tests isLoadSuccessful before this task has run,
+                                    // so a failed load closes the form here.
+                                    if (!this.isLoadSuccessful)
+                                    {
+                                        this.Close();
+                                    }
                                 }
                             }, 
                         CancellationToken.None,
@@ -501,6 +508,8 @@ namespace XrtConfigurationTool.Config
             // With no row recorded as shown, clicking any row afterwards counts as a new
             // selection.
             this.prevSelectedIndex = -1;
+            // No row stays selected, so ValUsername does not take the new name for a selected user's own.
+            this.lstUser.SelectedItems.Clear();
             this.txtUsername.Focus();
             this.errProv.Clear();
         }

@@ -198,6 +198,7 @@ namespace XrtSite
                 HandleBackup(s, msg, ref reply);
                 HandleSettings(s, msg, ref reply);
                 HandleLogs(s, msg, ref reply);
+                HandleUsers(s, msg, ref reply);
                 if (reply != null)
                 {
                     return reply;
@@ -239,6 +240,8 @@ namespace XrtSite
         partial void HandleSettings(Session s, NtiNetMsg msg, ref NtiNetMsg reply);
 
         partial void HandleLogs(Session s, NtiNetMsg msg, ref NtiNetMsg reply);
+
+        partial void HandleUsers(Session s, NtiNetMsg msg, ref NtiNetMsg reply);
 
         private NtiNetMsg Login(Session s, string user, bool passwordOk)
         {
