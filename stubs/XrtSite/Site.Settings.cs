@@ -64,21 +64,5 @@ namespace XrtSite
             NtiSiteEntry own = NtiNetMsg.FromXml<NtiSiteList>(siteList).Sites.FirstOrDefault(x => x.SiteId == State.SiteId);
             return own == null ? "" : NtiNetMsg.ToXml(own);
         }
-
-        /// <summary>Drops every link as a reboot does, without counting one.</summary>
-        private void DropLinks()
-        {
-            if (SerialPath != null)
-            {
-                foreach (Session x in Sessions())
-                {
-                    x.Reset();
-                }
-                return;
-            }
-            Stop();
-            Thread.Sleep(RebootMs);
-            Start();
-        }
     }
 }

@@ -35,6 +35,9 @@ namespace XrtSite
         public int PingMs { get; set; } = 5000;
         public int RebootMs { get; set; } = 1500;
 
+        /// <summary>How long a reboot keeps a serial line silent: longer than the tool's receive timeout.</summary>
+        public int SerialRebootMs { get; set; } = 35000;
+
         /// <summary>The session that set the pending reboot, told so in its pings.</summary>
         internal Session RebootStateHolder { get; set; }
 
@@ -155,11 +158,17 @@ namespace XrtSite
                 State.Log("Site rebooted");
                 Persist();
             }
+            DropLinks();
+        }
+
+        /// <summary>Drops every link as a restart does: a serial line stays open but goes silent.</summary>
+        internal void DropLinks()
+        {
             if (SerialPath != null)
             {
                 foreach (Session s in Sessions())
                 {
-                    s.Reset();
+                    s.Reset(SerialRebootMs);
                 }
                 return;
             }
@@ -312,6 +321,8 @@ namespace XrtSite
         internal byte[] Challenge { get; set; }
         internal bool ChallengePassed { get; set; }
         internal bool LoggedIn { get; set; }
+
+        private DateTime silentUntil;
         internal string User { get; set; }
 
         public void Run()
@@ -321,7 +332,7 @@ namespace XrtSite
                 NtiNetMsg msg;
                 while ((msg = builder.ReadFrame(input)) != null)
                 {
-                    NtiNetMsg reply = site.Handle(this, msg);
+                    NtiNetMsg reply = DateTime.UtcNow < silentUntil ? null : site.Handle(this, msg);
                     if (reply != null)
                     {
                         reply.MessageId = msg.MessageId;
@@ -337,6 +348,10 @@ namespace XrtSite
 
         public void Send(NtiNetMsg msg)
         {
+            if (DateTime.UtcNow < silentUntil)
+            {
+                return;
+            }
             byte[] frame = msg.ToFrame();
             lock (output)
             {
@@ -351,9 +366,13 @@ namespace XrtSite
             }
         }
 
-        /// <summary>Forgets the handshake and login, as after a reboot on a line that stays open.</summary>
-        public void Reset()
+        /// <summary>
+        /// Forgets the handshake and login and stays silent for silentMs, as a site rebooting on a
+        /// line that stays open.
+        /// </summary>
+        public void Reset(int silentMs)
         {
+            silentUntil = DateTime.UtcNow.AddMilliseconds(silentMs);
             Challenge = null;
             ChallengePassed = LoggedIn = false;
         }
