@@ -21,7 +21,7 @@ namespace CPFormsControlsLib.UserReg
             this.netCon = netCon;
             Text = "Users";
 
-            ChildSearchBox = new ToolStripTextBox { ToolTipText = "Search" };
+            ChildSearchBox = new ToolStripTextBox { ToolTipText = "Search", AutoSize = false, Width = 200 };
             ChildToolStrip = new ToolStrip();
             ChildToolStrip.Items.Add(ChildSearchBox);
             ChildListUsers = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false };
