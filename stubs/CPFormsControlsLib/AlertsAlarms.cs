@@ -51,17 +51,8 @@ namespace CPFormsControlsLib.AlertsAlarms
         public string SenderAddress { get; set; }
     }
 
-    /// <summary>A settings window over one of the site's alert/alarm files.</summary>
-    public class AlertsAlarmsForm<T> : SiteFileForm<T> where T : class, new()
-    {
-        public AlertsAlarmsForm(NtiNetConnection netCon, string fileName, string title)
-            : base(netCon, fileName, title)
-        {
-        }
-    }
-
     /// <summary>Alerts and alarms management.</summary>
-    public class FrmAlertAlarmManagement : AlertsAlarmsForm<AlertAlarmSettings>
+    public class FrmAlertAlarmManagement : SiteFileForm<AlertAlarmSettings>
     {
         public FrmAlertAlarmManagement(NtiNetConnection netCon)
             : base(netCon, "alerts.management", "Alerts/Alarms Management")
@@ -70,7 +61,7 @@ namespace CPFormsControlsLib.AlertsAlarms
     }
 
     /// <summary>Alert notification recipients.</summary>
-    public class FrmAlertNotifications : AlertsAlarmsForm<AlertNotificationSettings>
+    public class FrmAlertNotifications : SiteFileForm<AlertNotificationSettings>
     {
         public FrmAlertNotifications(NtiNetConnection netCon)
             : base(netCon, "alerts.notifications", "Alert Notifications")
@@ -79,7 +70,7 @@ namespace CPFormsControlsLib.AlertsAlarms
     }
 
     /// <summary>Mail server settings for alert notifications.</summary>
-    public class FrmSmtpSetup : AlertsAlarmsForm<SmtpSettings>
+    public class FrmSmtpSetup : SiteFileForm<SmtpSettings>
     {
         public FrmSmtpSetup(NtiNetConnection netCon)
             : base(netCon, "alerts.smtp", "SMTP Setup")

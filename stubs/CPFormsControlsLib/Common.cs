@@ -100,22 +100,13 @@ namespace CPFormsControlsLib
     /// <summary>The "About" dialog: the program's product name and version.</summary>
     public class AboutForm : Form, IForceClose
     {
-        private readonly Form owner;
 
         public AboutForm(Form owner)
         {
-            this.owner = owner;
-            NtiVersion v = NtiVersion.CurrentVersion();
-            string version = v.GetVersionString();
-            if (!v.IsCustomerBuild)
-            {
-                version += "   Build: " + (v.buildNumber != 0 ? v.buildNumber.ToString() : "**DEVELOPER**");
-                version += string.IsNullOrWhiteSpace(v.buildBranch) ? "" : "   Branch: " + v.buildBranch;
-            }
             string product = owner.GetType().Assembly.GetCustomAttribute<AssemblyProductAttribute>()?.Product;
             Dialogs.Layout(this, "About " + product, new object[] {
                 null, new Label { Name = "lblProduct", Text = product },
-                null, new Label { Name = "lblVersion", Text = "Version " + version } },
+                null, new Label { Name = "lblVersion", Text = "Version " + NtiVersion.CurrentVersion().GetVersionString() } },
                 Dialogs.Button("OK", (s, e) => Close()));
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = MinimizeBox = false;

@@ -40,10 +40,6 @@ namespace CPFormsControlsLib.EventLogViewer
     /// <summary>XRC/XRT event log, single file.</summary>
     public class EventLogAdapterXrcXrt : EventLogAdapter
     {
-        public EventLogAdapterXrcXrt()
-        {
-        }
-
         public override List<string> Download(NtiNetConnection netCon, CancellationToken token)
         {
             return netCon.GetFile<List<string>>("eventlog", token);
@@ -53,10 +49,6 @@ namespace CPFormsControlsLib.EventLogViewer
     /// <summary>XRC/XRT event log, split over several files: "eventlog.0", "eventlog.1"... oldest first.</summary>
     public class EventLogAdapterXrcXrtMultiFile : EventLogAdapter
     {
-        public EventLogAdapterXrcXrtMultiFile()
-        {
-        }
-
         public override List<string> Download(NtiNetConnection netCon, CancellationToken token)
         {
             List<string> lines = new List<string>();
@@ -78,7 +70,6 @@ namespace CPFormsControlsLib.EventLogViewer
     public class EventViewerDatabound : Form
     {
         private readonly NtiNetConnection netCon;
-        private readonly UserRole.UserRolesEnum userRole;
         private readonly EventLogAdapter adapter;
         private readonly string outputPath;
         private readonly CancellationTokenSource tokenSource = new CancellationTokenSource();
@@ -92,7 +83,6 @@ namespace CPFormsControlsLib.EventLogViewer
         public EventViewerDatabound(NtiNetConnection netCon, UserRole.UserRolesEnum userRole, EventLogAdapter adapter, string outputPath)
         {
             this.netCon = netCon;
-            this.userRole = userRole;
             this.adapter = adapter;
             this.outputPath = outputPath;
             Dialogs.Layout(this, "Event Log", new object[] { null, grid, null, lblStatus },

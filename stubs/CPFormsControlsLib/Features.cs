@@ -16,7 +16,6 @@ namespace CPFormsControlsLib.Features
     public class FrmFeatureStatus : Form
     {
         private readonly NtiNetConnection netCon;
-        private readonly UserRole.UserRolesEnum userRole;
         private readonly string outputFolder;
         private readonly CpDeviceInfoCache deviceInfoCache;
         private readonly Label lblSite = new Label();
@@ -27,7 +26,6 @@ namespace CPFormsControlsLib.Features
         public FrmFeatureStatus(NtiNetConnection netCon, UserRole.UserRolesEnum userRole, string outputFolder) : this()
         {
             this.netCon = netCon;
-            this.userRole = userRole;
             this.outputFolder = outputFolder;
         }
 

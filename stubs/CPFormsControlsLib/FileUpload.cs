@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 using NnmMessaging;
 using NnmMessaging.Connections;
+using NnmMessaging.FileXfer;
 
 namespace CPFormsControlsLib.FileUpload
 {
@@ -12,14 +13,12 @@ namespace CPFormsControlsLib.FileUpload
     public class NtiPropertiesFileUpload : Form
     {
         private readonly NtiNetConnection netCon;
-        private readonly ulong ntiVersion;
         private readonly TextBox txtFile = new TextBox();
         private readonly Label lblStatus = new Label { Height = 20 };
 
         public NtiPropertiesFileUpload(NtiNetConnection netCon, ulong ntiVersion)
         {
             this.netCon = netCon;
-            this.ntiVersion = ntiVersion;
             Dialogs.Layout(this, "XRT Properties Change File", new object[] { "Properties file:", txtFile, null, lblStatus },
                 Dialogs.Button("&Browse...", (s, e) => Browse()), Dialogs.Button("&Upload", (s, e) => Upload()),
                 Dialogs.Button("&Close", (s, e) => Close()));
@@ -45,7 +44,7 @@ namespace CPFormsControlsLib.FileUpload
             try
             {
                 string content = File.ReadAllText(txtFile.Text);
-                netCon.Request<NnmAck>(new NnmPropertiesFileUpload { FileName = Path.GetFileName(txtFile.Text), Content = content }, CancellationToken.None);
+                netCon.Request<NnmAck>(new NnmFilePut { Name = NtiConfigurationManager.XrtPropertiesFile, Content = content }, CancellationToken.None);
             }
             catch (Exception ex)
             {

@@ -10,13 +10,11 @@ namespace CPFormsControlsLib.MultiSite
     /// <summary>Shows the site's multi-site list and saves it back.</summary>
     public class NtiMultiSiteConfigSpreadsheet : SiteFileForm<NtiSiteList>
     {
-        private readonly UserRole.UserRolesEnum userRole;
         private string ownEntryAsLoaded;
 
         public NtiMultiSiteConfigSpreadsheet(NtiNetConnection netCon, UserRole.UserRolesEnum userRole)
             : base(netCon, NtiSiteList.FileName, "Multi-Site")
         {
-            this.userRole = userRole;
         }
 
         /// <summary>Set when a saved change needs the site rebooted.</summary>

@@ -11,14 +11,12 @@ namespace CPFormsControlsLib.NtiDateTime
     public class DateTimeForm : Form
     {
         private readonly NtiNetConnection netCon;
-        private readonly ulong xrtVersion;
         private readonly DateTimePicker picker = new DateTimePicker { Format = DateTimePickerFormat.Custom, CustomFormat = "yyyy-MM-dd HH:mm:ss" };
         private readonly Label lblStatus = new Label { Height = 20 };
 
         public DateTimeForm(NtiNetConnection netCon, ulong xrtVersion)
         {
             this.netCon = netCon;
-            this.xrtVersion = xrtVersion;
             Dialogs.Layout(this, "Date/Time", new object[] { "Site date/time:", picker, null, lblStatus },
                 Dialogs.Button("&Set", (s, e) => SetTime()), Dialogs.Button("&Close", (s, e) => Close()));
         }

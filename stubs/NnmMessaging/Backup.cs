@@ -191,23 +191,24 @@ namespace NnmMessaging.Backup
         private readonly BackupFileDecoder decoder;
 
         public BackupFileXrtLegacy(NtiConfig config, NtiSiteList siteList, NtiUnitRecordList unitList, AdccConfiguration xrtConfig, EchoUserFileI18N clients)
-            : this(new BackupFileDecoder())
+            : this(config, siteList, unitList, xrtConfig)
         {
-            Config = config;
-            SiteList = siteList;
-            UnitList = unitList;
-            XrtConfig = xrtConfig;
             XrtClientFileI18N = clients;
         }
 
         public BackupFileXrtLegacy(NtiConfig config, NtiSiteList siteList, NtiUnitRecordList unitList, AdccConfiguration xrtConfig, EchoUserFileLegacy clients)
+            : this(config, siteList, unitList, xrtConfig)
+        {
+            XrtClientFileLegacy = clients;
+        }
+
+        private BackupFileXrtLegacy(NtiConfig config, NtiSiteList siteList, NtiUnitRecordList unitList, AdccConfiguration xrtConfig)
             : this(new BackupFileDecoder())
         {
             Config = config;
             SiteList = siteList;
             UnitList = unitList;
             XrtConfig = xrtConfig;
-            XrtClientFileLegacy = clients;
         }
 
         public BackupFileXrtLegacy(BackupFileDecoder decoder)

@@ -1,5 +1,5 @@
 // Stand-in for the maker's NnmMessaging library: the messages of the settings and site control
-// windows (site clock, properties change file) and the site's named data files that only they
+// windows (site clock) and the site's named data files that only they
 // show: the permanent site-access registrations and the features.
 using System;
 using System.Collections.Generic;
@@ -25,17 +25,6 @@ namespace NnmMessaging
         public NnmDateTimeSet() : base(NtiOpCodes.NNM_DATE_TIME_SET) { }
 
         public DateTime SiteTime { get; set; }
-    }
-
-    /// <summary>Sends a properties change file; answered by NnmAck. The site applies it when it restarts.</summary>
-    public class NnmPropertiesFileUpload : NtiNetMsg
-    {
-        public const string SiteFileName = "xrt.properties";
-
-        public NnmPropertiesFileUpload() : base(NtiOpCodes.NNM_PROPERTIES_FILE_UPLOAD) { }
-
-        public string FileName { get; set; }
-        public string Content { get; set; }
     }
 
     public class SiteAccessRegistration

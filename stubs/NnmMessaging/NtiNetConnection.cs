@@ -21,12 +21,9 @@ namespace NnmMessaging.Connections
         public NtiNetConnection(NtiConnection con, ComEnum.DeviceTypeEnum type)
         {
             this.con = con;
-            DeviceType = type;
             SiteInfoCache = new NtiSiteInfoCache(this);
             ConfigurationManager = new NtiConfigurationManager(this);
         }
-
-        public ComEnum.DeviceTypeEnum DeviceType { get; }
 
         /// <summary>The link, or null once it is closed.</summary>
         public NtiConnection Con => con != null && con.IsConnected ? con : null;
@@ -177,6 +174,7 @@ namespace NnmMessaging.Connections
         public const string XrtConfigFile = "xrtconfig";
         public const string I18NClientsFile = "xrtclients.i18n";
         public const string LegacyClientsFile = "xrtclients.legacy";
+        public const string XrtPropertiesFile = "xrt.properties";
 
         private readonly NtiNetConnection netCon;
 

@@ -22,7 +22,7 @@ namespace NnmMessaging
         // backup and restore: 30-39
 
         // settings and site control windows: 40-59
-        NNM_DATE_TIME_GET = 40, NNM_DATE_TIME_DATA, NNM_DATE_TIME_SET, NNM_PROPERTIES_FILE_UPLOAD,
+        NNM_DATE_TIME_GET = 40, NNM_DATE_TIME_DATA, NNM_DATE_TIME_SET,
 
         // logs, alerts and alarms: 60-79
 

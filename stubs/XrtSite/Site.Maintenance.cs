@@ -1,5 +1,6 @@
-// Stand-in for the XRT site (a gateway device): saving the XRT configuration and the network
-// settings, and receiving firmware. Changes the site applies by restarting make it restart.
+// Stand-in for the XRT site (a gateway device): saving the XRT configuration, the network
+// settings and the properties change file, and receiving firmware. Changes the site applies by
+// restarting make it restart.
 using System.IO;
 using System.Threading;
 using NnmMessaging;
@@ -34,7 +35,7 @@ namespace XrtSite
                     }
                     reply = new NnmXrtConfigSaveResp { IsSiteRestarting = restart };
                     break;
-                case NnmFilePut put when put.Name == NtiNetworkSettings.FileName:
+                case NnmFilePut put when put.Name == NtiNetworkSettings.FileName || put.Name == NtiConfigurationManager.XrtPropertiesFile:
                     State.PutFile(put.Name, put.Content);
                     RestartToApply("Saved " + put.Name);
                     reply = new NnmAck();

@@ -1,6 +1,6 @@
 // Stand-in for the XRT site (a gateway device): the requests of the settings and site control
-// windows: the site clock, this site's own entry in the site list, the feature list, the
-// properties change file and the switch of the failover controllers. Changes the site takes up
+// windows: the site clock, this site's own entry in the site list, the feature list and the
+// switch of the failover controllers. Changes the site takes up
 // only as it starts make it restart.
 using System;
 using System.Linq;
@@ -24,11 +24,6 @@ namespace XrtSite
                 case NnmDateTimeSet set:
                     st.ClockOffsetTicks = (set.SiteTime - DateTime.Now).Ticks;
                     RestartToApply("Date/time set to " + set.SiteTime.ToString("yyyy-MM-dd HH:mm:ss"));
-                    reply = new NnmAck();
-                    break;
-                case NnmPropertiesFileUpload upload:
-                    st.PutFile(NnmPropertiesFileUpload.SiteFileName, upload.Content);
-                    RestartToApply("Properties change file " + upload.FileName + " received");
                     reply = new NnmAck();
                     break;
                 case NnmFilePut put when put.Name == NtiSiteList.FileName && OwnEntry(st.GetFile(put.Name)) != OwnEntry(put.Content):

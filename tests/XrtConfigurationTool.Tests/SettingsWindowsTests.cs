@@ -12,6 +12,7 @@ using CPFormsControlsLib.Reboot;
 using CPFormsControlsLib.SiteStatus;
 using CPFormsControlsLib.UserReg;
 using NnmMessaging;
+using NnmMessaging.Connections;
 using NnmMessaging.Failover;
 using Xunit;
 
@@ -274,7 +275,7 @@ namespace XrtConfigurationTool.Tests
                 }
                 Assert.True(up.IsRebootRequired);
                 Assert.False(menusOn);
-                Assert.Equal("rtp.port=5004\n", site.Site.State.GetFile(NnmPropertiesFileUpload.SiteFileName));
+                Assert.Equal("rtp.port=5004\n", site.Site.State.GetFile(NtiConfigurationManager.XrtPropertiesFile));
             }
             File.Delete(path);
         }
