@@ -868,7 +868,8 @@ namespace XrtConfigurationTool {
                 if (f.WindowState != FormWindowState.Maximized) {
                     f.WindowState = FormWindowState.Normal;
                 }
-                f.Focus();
+                // Mono's Focus activates nothing on an MDI child with controls; Activate does.
+                f.Activate();
             }
         }
 

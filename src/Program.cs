@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using System.Windows.Forms;
 using XrtConfigurationTool.Localization;
 
@@ -15,7 +17,11 @@ namespace XrtConfigurationTool
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            ProjResourceMgrFact.SetDefaultCulture(XrtCurrentUserSettings.Instance.LangSelMgr.SelectedCulture);
+            CultureInfo culture = XrtCurrentUserSettings.Instance.LangSelMgr.SelectedCulture;
+            ProjResourceMgrFact.SetDefaultCulture(culture);
+            // Mono's CultureInfo has none of the private fields SetDefaultCulture sets; the public API works on both.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = culture;
+            Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = culture;
             Main main = CreateMain(args);
             if (main != null)
             {

@@ -14,7 +14,7 @@ namespace CPFormsControlsLib.Backup
     /// Backs up the site's legacy configuration to a file and restores it. Derived windows add
     /// their own data through the protected virtual methods.
     /// </summary>
-    public class BackupStatus : Form
+    public class BackupStatus : Form, IForceClose
     {
         protected CancellationTokenSource tokenSource = new CancellationTokenSource();
         protected NtiNetConnection netCon;
@@ -102,6 +102,13 @@ namespace CPFormsControlsLib.Backup
             btnRestoreLocation.Click += (s, e) => ChooseFile(new OpenFileDialog(), tbRestoreFilename);
             btnStartBackup.Click += (s, e) => StartBackup();
             btnStartRestore.Click += (s, e) => StartRestore();
+        }
+
+        /// <summary>Closes without the follow-ups: no reboot and no disconnect.</summary>
+        public void ForceClose()
+        {
+            RebootNeeded = DisconnectNeeded = false;
+            Close();
         }
 
         private static GroupBox FileBox(string title, Label label, TextBox file, Button browse, Button start)

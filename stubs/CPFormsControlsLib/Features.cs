@@ -1,7 +1,6 @@
 // Stand-in for the maker's CPFormsControlsLib: the feature (licence) status window and the
 // feature-licence check, which in this stand-in always refuses.
 using System;
-using System.Threading;
 using System.Windows.Forms;
 using NnmMessaging;
 using NnmMessaging.Connections;
@@ -54,8 +53,7 @@ namespace CPFormsControlsLib.Features
             {
                 try
                 {
-                    SiteFeatureList features = netCon.GetFile<SiteFeatureList>(SiteFeatureList.FileName, CancellationToken.None);
-                    info = new CpDeviceInfoCache(outputFolder).AddDeviceInfo(netCon, features.Features);
+                    info = new CpDeviceInfoCache(outputFolder).AddDeviceInfo(netCon);
                 }
                 catch (Exception ex)
                 {

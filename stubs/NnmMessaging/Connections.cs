@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace NnmMessaging.Connections
@@ -230,8 +231,71 @@ namespace NnmMessaging.Connections
         protected override void Open(NtiConnectionArgs args, out Stream input, out Stream output)
         {
             string port = ((NtiSerialConnectionArgs)args).PortName;
-            input = new FileStream(port, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+            input = new LineInput(port);
             output = new FileStream(port, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
+        }
+
+        /// <summary>
+        /// The line's input. Under Mono, closing a pty does not wake a read blocked on it, and that
+        /// reader would take the next connection's bytes; so a read waits in short polls and ends
+        /// once the stream is closed, and closing waits for a read under way. Opening drops what
+        /// the line held from before, such as the rest of a frame sent to the previous link.
+        /// </summary>
+        private sealed class LineInput : FileStream
+        {
+            private readonly object reading = new object();
+            private readonly int fd;
+            private volatile bool closed;
+
+            public LineInput(string port) : base(port, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1)
+            {
+                fd = (int)SafeFileHandle.DangerousGetHandle();
+                tcflush(fd, 0); // TCIFLUSH
+            }
+
+            private struct PollFd
+            {
+                public int Fd;
+                public short Events;
+                public short Revents;
+            }
+
+            [DllImport("libc")]
+            private static extern int poll(ref PollFd fds, uint count, int timeoutMs);
+
+            [DllImport("libc")]
+            private static extern int tcflush(int fd, int queue);
+
+            [DllImport("libc")]
+            private static extern IntPtr read(int fd, byte[] buffer, IntPtr count);
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                lock (reading)
+                {
+                    PollFd wait = new PollFd { Fd = fd, Events = 1 }; // POLLIN
+                    while (!closed)
+                    {
+                        if (poll(ref wait, 1, 100) > 0)
+                        {
+                            byte[] got = new byte[count];
+                            int n = (int)read(fd, got, (IntPtr)count);
+                            Array.Copy(got, 0, buffer, offset, Math.Max(n, 0));
+                            return n;
+                        }
+                    }
+                    return 0;
+                }
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                closed = true;
+                lock (reading)
+                {
+                    base.Dispose(disposing);
+                }
+            }
         }
     }
 

@@ -1,8 +1,9 @@
 // Stand-in for the maker's NnmMessaging library: the device-info cache that keeps the last
-// logged-in site's details (and the features last read from it) on disk, so the Features window
-// can show them while disconnected.
+// logged-in site's details and features on disk, so the Features window can show them while
+// disconnected.
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using NnmMessaging.Connections;
 
 namespace NnmMessaging.Features.Disconnected
@@ -26,15 +27,15 @@ namespace NnmMessaging.Features.Disconnected
 
         public string CacheFile => Path.Combine(OutputFolder, "DeviceInfo.xml");
 
-        /// <summary>Keeps the connected site's details, with its features when they were read.</summary>
-        public CpDeviceInfo AddDeviceInfo(NtiNetConnection netCon, List<SiteFeature> features = null)
+        /// <summary>Keeps the connected site's details with its features, read over the connection.</summary>
+        public CpDeviceInfo AddDeviceInfo(NtiNetConnection netCon)
         {
             CpDeviceInfo info = new CpDeviceInfo
             {
                 SiteId = netCon.SiteInfoCache.SiteId,
                 NtiVersion = netCon.SiteInfoCache.NtiVersion,
                 BuildVersion = netCon.BuildVersion,
-                Features = features ?? new List<SiteFeature>()
+                Features = netCon.GetFile<SiteFeatureList>(SiteFeatureList.FileName, CancellationToken.None).Features
             };
             Directory.CreateDirectory(OutputFolder);
             File.WriteAllText(CacheFile, NtiNetMsg.ToXml(info));

@@ -4,7 +4,6 @@
 // only as it starts make it restart.
 using System;
 using System.Linq;
-using System.Threading;
 using NnmMessaging;
 using NnmMessaging.Failover;
 using NnmMessaging.FileXfer;
@@ -47,7 +46,6 @@ namespace XrtSite
                     st.Role = st.Role == FailoverRole.PrimaryController ? FailoverRole.SecondaryController : FailoverRole.PrimaryController;
                     st.Log("Controller switch requested by " + s.User + ": now " + st.Role);
                     Persist();
-                    ThreadPool.QueueUserWorkItem(_ => { Thread.Sleep(200); DropLinks(); });
                     reply = new NnmAck();
                     break;
             }

@@ -240,6 +240,7 @@ namespace XrtSite
                         return st.Get<AdccConfiguration>(NtiConfigurationManager.XrtConfigFile).IsSiteAllCallEnabled ? (NtiNetMsg)new NnmAck() : new NnmNak();
                     case NnmRebootRequest _:
                         st.Log("Reboot requested by " + s.User);
+                        RebootStateHolder = s;
                         ThreadPool.QueueUserWorkItem(_ => { Thread.Sleep(200); Reboot(); });
                         return new NnmAck();
                 }

@@ -24,8 +24,10 @@ namespace XrtSite
         public string AdminPassword { get; set; } = ByteShift.EncryptPasswordUtf8("admin");
         public string AdminPasswordLegacy { get; set; } = ByteShift.EncryptPasswordAscii("admin");
         public int ProtocolVersion { get; set; } = 14;
-        public string BuildVersion { get; set; } = "XRT 1.6.2 build 612";
         public ulong NtiVersion { get; set; } = 1125281432164UL;
+
+        /// <summary>What the site reports as its build: its NtiVersion's release and, from the low 16 bits, build number.</summary>
+        public string BuildVersion => "XRT " + NnmNtiInfoResp.GetNtiVersionString(NtiVersion / 65536UL) + " build " + (NtiVersion & 0xFFFF);
         public int NtiVersionTypeNum { get; set; } = (int)Tvt.XRT;
         public int SiteId { get; set; } = 1;
         public FailoverRole Role { get; set; } = FailoverRole.None;

@@ -152,7 +152,7 @@ namespace XrtConfigurationTool.Tests
         }
 
         [Fact]
-        public void SerialLineOverPtyLogsIn()
+        public void SerialLineOverPtyLogsInAgainInTheSameRun()
         {
             string dir = Path.Combine(Path.GetTempPath(), "xrt-pty-" + Process.GetCurrentProcess().Id);
             Directory.CreateDirectory(dir);
@@ -164,12 +164,15 @@ namespace XrtConfigurationTool.Tests
                     Assert.True(Ui.WaitFor(() => File.Exists(a) && File.Exists(b), 5000));
                     XrtSite.Site site = new XrtSite.Site(new XrtSite.SiteState()) { SerialPath = b, PingMs = 500 };
                     site.Start();
-                    using (Ui.Answer(f => f is CPFormsControlsLib.Connect.Login && (Ui.Field<TextBox>(f, "txtPassword").Text = "admin") != "" && Ui.Press(f, "OK")))
-                    using (Shown shown = new Shown(new[] { "TOKEN", "admin", "1", a, "9600", "false" }))
+                    for (int run = 1; run <= 2; run++)
                     {
-                        Main main = shown.Main;
-                        Assert.True(Ui.WaitFor(() => Status(main, "tssSiteNumber") != ""), "logged in over the pty");
-                        Assert.Contains(a, Status(main));
+                        using (Ui.Answer(f => f is CPFormsControlsLib.Connect.Login && (Ui.Field<TextBox>(f, "txtPassword").Text = "admin") != "" && Ui.Press(f, "OK")))
+                        using (Shown shown = new Shown(new[] { "TOKEN", "admin", "1", a, "9600", "false" }))
+                        {
+                            Main main = shown.Main;
+                            Assert.True(Ui.WaitFor(() => Status(main, "tssSiteNumber") != ""), "logged in over the pty, connection " + run);
+                            Assert.Contains(a, Status(main));
+                        }
                     }
                 }
                 finally
