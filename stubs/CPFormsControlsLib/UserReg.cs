@@ -1,5 +1,6 @@
 // Stand-in for the maker's CPFormsControlsLib: user registration windows (UserRegForm, SiteAccessPermRegForm).
 using System;
+using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using NnmMessaging;
@@ -22,6 +23,9 @@ namespace CPFormsControlsLib.UserReg
             Text = "Users";
 
             ChildSearchBox = new ToolStripTextBox { ToolTipText = "Search", AutoSize = false, Width = 200 };
+            // Mono lays the box out before its strip has a width, squeezing its text box to 1 px
+            // for good (it then takes no click); a minimum width keeps it as wide as the box.
+            ChildSearchBox.TextBox.MinimumSize = new Size(200, 0);
             ChildToolStrip = new ToolStrip();
             ChildToolStrip.Items.Add(ChildSearchBox);
             ChildListUsers = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false };

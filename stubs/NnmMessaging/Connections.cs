@@ -237,15 +237,18 @@ namespace NnmMessaging.Connections
 
         /// <summary>
         /// The line's input. Under Mono, closing a pty does not wake a read blocked on it, and that
-        /// reader would take the next connection's bytes; so a read waits in short polls and ends
-        /// once the stream is closed, and closing waits for a read under way. Opening drops what
-        /// the line held from before, such as the rest of a frame sent to the previous link.
+        /// reader would take the next connection's bytes; so a read waits in short polls. Once
+        /// closed, the reader goes on to the line's first silence, so that it stops between
+        /// frames, and closing waits for it before the descriptor goes. Opening drops what the
+        /// line held from before, such as frames sent while no link had it open.
         /// </summary>
         private sealed class LineInput : FileStream
         {
             private readonly object reading = new object();
+            private readonly ManualResetEventSlim stopped = new ManualResetEventSlim();
             private readonly int fd;
             private volatile bool closed;
+            private bool released;
 
             public LineInput(string port) : base(port, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1)
             {
@@ -274,25 +277,32 @@ namespace NnmMessaging.Connections
                 lock (reading)
                 {
                     PollFd wait = new PollFd { Fd = fd, Events = 1 }; // POLLIN
-                    while (!closed)
+                    while (!released && poll(ref wait, 1, 100) <= 0)
                     {
-                        if (poll(ref wait, 1, 100) > 0)
+                        if (closed)
                         {
-                            byte[] got = new byte[count];
-                            int n = (int)read(fd, got, (IntPtr)count);
-                            Array.Copy(got, 0, buffer, offset, Math.Max(n, 0));
-                            return n;
+                            stopped.Set();
+                            return 0;
                         }
                     }
-                    return 0;
+                    if (released)
+                    {
+                        return 0;
+                    }
+                    byte[] got = new byte[count];
+                    int n = Math.Max((int)read(fd, got, (IntPtr)count), 0);
+                    Array.Copy(got, 0, buffer, offset, n);
+                    return n;
                 }
             }
 
             protected override void Dispose(bool disposing)
             {
                 closed = true;
+                stopped.Wait(500);
                 lock (reading)
                 {
+                    released = true;
                     base.Dispose(disposing);
                 }
             }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using CPFormsControlsLib;
 using CPFormsControlsLib.AlertsAlarms;
@@ -130,13 +132,15 @@ namespace XrtConfigurationTool.Tests
         {
             using (Shown shown = new Shown(new string[0]))
             {
-                Form child = new Child { Text = title, MdiParent = shown.Main };
+                Form child = new Child { Text = title, MdiParent = shown.Main, Controls = { new TextBox() } };
                 child.Show();
                 child.WindowState = FormWindowState.Minimized;
                 Button b = shown.Main.AddWindowButton(child);
+                new Form { MdiParent = shown.Main }.Show();
                 Assert.Equal(text, b.Text);
                 b.PerformClick();
                 Assert.Equal(FormWindowState.Normal, child.WindowState);
+                Assert.Same(child, shown.Main.ActiveMdiChild);
             }
         }
 
@@ -181,6 +185,7 @@ namespace XrtConfigurationTool.Tests
                     Assert.True(Ui.WaitFor(() => Ui.Field<ToolStripMenuItem>(shown.Main, "languageToolStripMenuItem").Enabled));
                     LanguageSelectionManager nextStart = new LanguageSelectionManager(CommonPaths.CurrentUserSettingsPath, CommonPaths.LangPackPath);
                     Assert.Equal("fr", nextStart.SelectedCulture.Name);
+                    Assert.Equal("fr", UiCultureAtStart());
                 }
             }
             finally
@@ -190,6 +195,39 @@ namespace XrtConfigurationTool.Tests
                     Directory.Delete(made, true);
                 }
             }
+        }
+
+        /// <summary>Starts the program as it starts, and reads the UI thread's culture once its window is up.</summary>
+        private static string UiCultureAtStart()
+        {
+            Thread thread = Thread.CurrentThread;
+            CultureInfo[] before = { thread.CurrentCulture, thread.CurrentUICulture, CultureInfo.DefaultThreadCurrentCulture, CultureInfo.DefaultThreadCurrentUICulture };
+            string culture = null;
+            Main[] open = Application.OpenForms.OfType<Main>().ToArray();
+            using (System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                closer.Tick += (s, e) =>
+                {
+                    foreach (Main main in Application.OpenForms.OfType<Main>().Except(open).ToArray())
+                    {
+                        culture = thread.CurrentUICulture.Name;
+                        main.Close();
+                    }
+                };
+                closer.Start();
+                try
+                {
+                    typeof(Program).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { new string[0] });
+                }
+                finally
+                {
+                    thread.CurrentCulture = before[0];
+                    thread.CurrentUICulture = before[1];
+                    CultureInfo.DefaultThreadCurrentCulture = before[2];
+                    CultureInfo.DefaultThreadCurrentUICulture = before[3];
+                }
+            }
+            return culture;
         }
 
         [Fact]

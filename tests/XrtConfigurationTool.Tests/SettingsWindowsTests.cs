@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using CPFormsControlsLib.Features;
 using CPFormsControlsLib.FileUpload;
@@ -14,6 +15,7 @@ using CPFormsControlsLib.UserReg;
 using NnmMessaging;
 using NnmMessaging.Connections;
 using NnmMessaging.Failover;
+using NnmMessaging.Features.Disconnected;
 using Xunit;
 
 namespace XrtConfigurationTool.Tests
@@ -163,6 +165,7 @@ namespace XrtConfigurationTool.Tests
             using (Shown shown = Connect(site))
             {
                 Main main = shown.Main;
+                Assert.Contains(Ui.Field<CpDeviceInfoCache>(main, "diCache").GetLastDeviceInfo().Features, x => x.Quantity == 24); // kept at login
                 FrmFeatureStatus f = Open<FrmFeatureStatus>(main, "features");
                 DataGridView grid = Ui.Field<DataGridView>(f, "grid");
                 Assert.True(Ui.WaitFor(() => grid.Rows.Count == 2 && (int)grid.Rows[0].Cells[2].Value == 24));
@@ -239,13 +242,26 @@ namespace XrtConfigurationTool.Tests
                     site.Site.State.Role = FailoverRole.None;
                 }
                 List<string> texts = new List<string>();
-                using (Dialogs(texts, onText: t => { if (answer == "none" && t.StartsWith(Key("@Main_KEY_69"))) site.Site.Stop(); }))
+                bool linkUpWhileTold = false;
+                using (Dialogs(texts, onText: t =>
+                {
+                    if (answer == "none" && t.StartsWith(Key("@Main_KEY_69")))
+                    {
+                        site.Site.Stop();
+                    }
+                    if (t.StartsWith(Key("@Main_KEY_76")))
+                    {
+                        Thread.Sleep(500); // the site leaves the link to the tool, which closes it after this message
+                        linkUpWhileTold = main.NtiNetConn.Con != null;
+                    }
+                }))
                 {
                     Ui.Click(main, "switchToToolStripMenuItem");
                     Assert.True(Ui.WaitFor(() => texts.Any(t => t.StartsWith(Key(resultKey)))));
                 }
                 Assert.Contains(Key("@Main_KEY_70"), texts[0]);
                 Assert.Equal(answer == "ack" ? FailoverRole.SecondaryController : answer == "nak" ? FailoverRole.None : FailoverRole.PrimaryController, site.Site.State.Role);
+                Assert.Equal(answer == "ack", linkUpWhileTold);
                 Assert.Equal(answer == "nak", main.NtiNetConn.Con != null);
                 Assert.Equal(answer != "ack", Item(main, "settings").Enabled);
             }
