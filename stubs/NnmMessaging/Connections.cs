@@ -135,10 +135,10 @@ namespace NnmMessaging.Connections
             return slot[0];
         }
 
+        /// <summary>Closes the link; like a loss, it raises NnmConnectionLoss.</summary>
         public void Disconnect()
         {
-            closing = true;
-            Close();
+            Lost();
         }
 
         private void Close()
@@ -153,17 +153,25 @@ namespace NnmMessaging.Connections
             }
         }
 
+        /// <summary>
+        /// Reports the loss once, before the link reads as closed, so that whoever waits for the
+        /// drop (the reboot window) sees it only after the handlers were told.
+        /// </summary>
         private void Lost()
         {
             bool report;
             lock (writeLock)
             {
                 report = IsConnected && !closing;
-                Close();
+                closing = true;
             }
             if (report)
             {
                 NnmConnectionLoss?.Invoke(this);
+            }
+            lock (writeLock)
+            {
+                Close();
             }
         }
 

@@ -35,7 +35,7 @@ namespace XrtSite
         public int PingMs { get; set; } = 5000;
         public int RebootMs { get; set; } = 1500;
 
-        /// <summary>How long a reboot keeps a serial line silent: longer than the tool's receive timeout.</summary>
+        /// <summary>How long a reboot keeps a serial line silent: longer than the tool's receive timeout, unless a new link starts.</summary>
         public int SerialRebootMs { get; set; } = 35000;
 
         /// <summary>The session that set the pending reboot, told so in its pings.</summary>
@@ -333,6 +333,10 @@ namespace XrtSite
                 NtiNetMsg msg;
                 while ((msg = builder.ReadFrame(input)) != null)
                 {
+                    if (msg is NnmXrtChallengeConnect)
+                    {
+                        silentUntil = DateTime.MinValue; // a new link: a reboot's silence has done its work
+                    }
                     NtiNetMsg reply = DateTime.UtcNow < silentUntil ? null : site.Handle(this, msg);
                     if (reply != null)
                     {

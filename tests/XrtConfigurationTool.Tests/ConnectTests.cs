@@ -164,15 +164,27 @@ namespace XrtConfigurationTool.Tests
                     Assert.True(Ui.WaitFor(() => File.Exists(a) && File.Exists(b), 5000));
                     XrtSite.Site site = new XrtSite.Site(new XrtSite.SiteState()) { SerialPath = b, PingMs = 500 };
                     site.Start();
-                    for (int run = 1; run <= 2; run++)
+                    int otherMessages = 0;
+                    using (Ui.Answer(f => f is CPFormsControlsLib.Connect.SerialConnectForm ? (Ui.Field<ComboBox>(f, "cbPort").Text = a) != "" && Ui.Press(f, "Connect")
+                        : f is CPFormsControlsLib.Connect.Login ? (Ui.Field<TextBox>(f, "txtPassword").Text = "admin") != "" && Ui.Press(f, "OK")
+                        : Ui.Press(f, "Yes") || (Ui.Press(f, "OK") && ++otherMessages > 0)))
+                    using (Shown shown = new Shown(new string[0]))
                     {
-                        using (Ui.Answer(f => f is CPFormsControlsLib.Connect.Login && (Ui.Field<TextBox>(f, "txtPassword").Text = "admin") != "" && Ui.Press(f, "OK")))
-                        using (Shown shown = new Shown(new[] { "TOKEN", "admin", "1", a, "9600", "false" }))
+                        Main main = shown.Main;
+                        for (int run = 1; run <= 2; run++)
                         {
-                            Main main = shown.Main;
+                            Ui.Click(main, "serialToolStripMenuItem");
                             Assert.True(Ui.WaitFor(() => Status(main, "tssSiteNumber") != ""), "logged in over the pty, connection " + run);
                             Assert.Contains(a, Status(main));
+                            if (run == 1)
+                            {
+                                main.NtiNetConn.Con.Timeout = 1500; // the site's reboot silence outlasts it
+                                Ui.Click(main, "rebootToolStripMenuItem"); // returns when the reboot window has closed
+                                Assert.True(Ui.Field<ToolStripMenuItem>(main, "connectToolStripMenuItem").Visible);
+                            }
                         }
+                        Assert.Equal(0, otherMessages);
+                        Assert.Equal(1, site.State.Reboots);
                     }
                 }
                 finally

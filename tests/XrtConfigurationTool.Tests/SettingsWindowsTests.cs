@@ -263,7 +263,17 @@ namespace XrtConfigurationTool.Tests
                 Assert.Equal(answer == "ack" ? FailoverRole.SecondaryController : answer == "nak" ? FailoverRole.None : FailoverRole.PrimaryController, site.Site.State.Role);
                 Assert.Equal(answer == "ack", linkUpWhileTold);
                 Assert.Equal(answer == "nak", main.NtiNetConn.Con != null);
-                Assert.Equal(answer != "ack", Item(main, "settings").Enabled);
+                if (answer == "ack")
+                {
+                    // Main closed the link itself; its loss handler reset it, with its own message
+                    Assert.True(Item(main, "connect").Visible);
+                    Assert.Equal(Key("@Main_KEY_28"), Ui.Field<ToolStripStatusLabel>(main, "tssStatus").Text);
+                    Assert.Equal(Key("@Main_KEY_26"), texts.Last());
+                }
+                else
+                {
+                    Assert.True(Item(main, "settings").Enabled);
+                }
             }
         }
 
