@@ -127,6 +127,7 @@ namespace XrtConfigurationTool
                                                   if (nNak.NakReason == NnmNak.NAK_REASONS.REBOOT_PENDING)
                                                   {
                                                       ControlExtentions.ShowRebootPendingWarning(this);
+                                                      EnableForm(true);
                                                       return;
                                                   }
                                               }

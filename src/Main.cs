@@ -680,7 +680,7 @@ namespace XrtConfigurationTool {
                                         switchToToolStripMenuItem.Text = Translator.Lang.GetString("@Main_KEY_67");
                                         tssControllerRoleAndState.Text = "";
                                     }
-                                    tssSiteVersion.Text = Translator.Lang.GetString("@Main_KEY_16");
+                                    tssSiteVersion.Text = String.Format(Translator.Lang.GetString("@Main_KEY_43"), Translator.Lang.GetString("@Main_KEY_17"));
                                 }
                                 // Separate if due to thread lock
                                 if (ntiNetConn.Args != null) {

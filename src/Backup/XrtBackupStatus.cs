@@ -46,10 +46,14 @@ namespace XrtConfigurationTool.Backup
         bool isCompleted = false;
         System.Threading.Tasks.Task.Factory.StartNew(() =>
         {
-          // A cancelled token returns before isCompleted is set, so the wait loop below would
-          // never exit.
+          // A cancelled token ends the download with no result, and still sets isCompleted so the
+          // wait loop below exits.
           if (tokenSource.IsCancellationRequested)
+          {
+            ret = null;
+            isCompleted = true;
             return;
+          }
 
           try
           {

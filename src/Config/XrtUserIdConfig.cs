@@ -26,8 +26,8 @@ namespace XrtConfigurationTool.Config
     public class XrtUserIdConfig : Form
     {
         /// <summary>
-        /// Starts true and is written by the load task; UserIdConfig_Shown reads it to decide
-        /// between enabling and closing the form.
+        /// Starts true and is written by the load task; UserIdConfig_Shown reads it once the load
+        /// has finished to decide between enabling and closing the form.
         /// </summary>
         private bool isLoadSuccessful = true;
 
@@ -171,13 +171,14 @@ namespace XrtConfigurationTool.Config
         /// Method called when the config screen is opened on the main xrtForm.
         /// Loads the XRT's configuration options and its user configurations from the device.
         /// </summary>
-        private void LoadUserList()
+        /// <returns>The load, which ends after the form has been updated</returns>
+        private Task LoadUserList()
         {
             this.Cursor = Cursors.WaitCursor;
             // PREVENT ASYNCH OPERATION
             // This method mutates class level state variables that MUST NOT run concurrently with itself.
             // Moving the code to an async method may result in concurrent execution for multiple calls.
-            Task.Factory.StartNew(
+            return Task.Factory.StartNew(
                 () =>
                 {
                     // These objects will hold the user options returned from the device.
@@ -263,13 +264,6 @@ namespace XrtConfigurationTool.Config
                                     }
 
                                     this.Cursor = Cursors.Default;
-
-                                    // UserIdConfig_Shown tests isLoadSuccessful before this task has run,
-                                    // so a failed load closes the form here.
-                                    if (!this.isLoadSuccessful)
-                                    {
-                                        this.Close();
-                                    }
                                 }
                             }, 
                         CancellationToken.None,
@@ -389,8 +383,16 @@ namespace XrtConfigurationTool.Config
                             if (e.NakReason == NnmNak.NAK_REASONS.SRV_ACC_DEN)
                             {
                                 // Revert changes if device is prevented from writing to flash.
-                                this.RevertChanges();
-                                this.ShowRebootPendingWarning();
+                                // The list view is rebuilt on the GUI scheduler, as it belongs to the UI thread.
+                                Task.Factory.StartNew(
+                                    () =>
+                                        {
+                                            this.RevertChanges();
+                                            this.ShowRebootPendingWarning();
+                                        },
+                                    CancellationToken.None,
+                                    TaskCreationOptions.None,
+                                    this.GuiTaskScheduler).Wait();
                                 break;
                             }
                         }
@@ -648,11 +650,11 @@ namespace XrtConfigurationTool.Config
                             }
 
                             this.lstUser.SelectedIndexChanged += lstUser_SelectedIndexChanged;
-                        });
 
-                // SaveUserIds only queues the save, so this prompt is shown before the device has
-                // answered.
-                this.PromptForSaveReboot();
+                            // The reboot prompt runs inside the post-save action, so it appears
+                            // only after the device has accepted the new list.
+                            this.PromptForSaveReboot();
+                        });
             }
         }
 
@@ -698,6 +700,8 @@ namespace XrtConfigurationTool.Config
             // failing field gets its own error icon in one pass.
             errorExists |= !ValUsername();
             errorExists |= !ValUserPassword();
+            this.ConfirmUserPassword();
+            errorExists |= this.errProv.GetError(txtConfirmedPw) != "";
             errorExists |= !ValMaxTalkpaths();
             errorExists |= !ValGroupTalkpaths();
             errorExists |= !ValPrivateTalkpaths();
@@ -721,10 +725,7 @@ namespace XrtConfigurationTool.Config
             else
             {
                 errorExists = true;
-                if(pw.Length < 5)
-                {
-                    this.errProv.SetError(txtUserPassword, Translator.Lang.GetString("@XrtUserIdConfig_KEY_9"));
-                }
+                this.errProv.SetError(txtUserPassword, Translator.Lang.GetString("@XrtUserIdConfig_KEY_9"));
             }
 
             return !errorExists;
@@ -1012,7 +1013,7 @@ namespace XrtConfigurationTool.Config
                                 this.prevSelectedIndex = -1;
                             }
 
-                            // Unlike the save path, the delete reboot prompt runs inside the
+                            // As on the save path, the delete reboot prompt runs inside the
                             // post-save action, so it appears only after the device has accepted
                             // the new list.
                             this.PromptForDeleteReboot();
@@ -1334,13 +1335,13 @@ namespace XrtConfigurationTool.Config
         /// Function to sort listview.
         /// </summary>
         /// <param name="e">ColumnClickEventArgs e</param>
-        /// <param name="sortNormal">bool sortNormal</param>
+        /// <param name="sortNormal">True for a column click, which reverses a column already sorted; false for a rebuild's ascending sort</param>
         private void SortListView(ColumnClickEventArgs e, bool sortNormal)
         {
             // With no items, nothing is sorted and the sorter state stays as it was.
             if (this.lstUser.Items.Count > 0)
             {
-                if (e.Column == userConfigListSorter.SortColumn)
+                if (e.Column == userConfigListSorter.SortColumn && sortNormal)
                 {
                     // Reverse the current sort direction for this column.
                     if (userConfigListSorter.Order == SortOrder.Ascending)
@@ -1391,24 +1392,23 @@ namespace XrtConfigurationTool.Config
             this.lstUser.Columns[7].Tag = CommonConfig.SORT_TYPE.NUMERIC;
 
             this.ConnectedXRTVersion = Main.XRT_VERSION;
-            // The branches are exclusive: only the first condition that matches hides a column and
-            // disables its check box.
+            // Each unsupported feature hides its column and disables its check box.
             if (this.ConnectedXRTVersion < NwacSupportedVersion)
             {
                 this.cbNWACEnable.Enabled = false;
                 this.lstUser.Columns[3].Width = 0;
             }
-            else if(this.ConnectedXRTVersion < DataPathRegSupportedVersion)
+            if(this.ConnectedXRTVersion < DataPathRegSupportedVersion)
             {
                 this.cbDataPathRegistrationEnabled.Enabled = false;
                 this.lstUser.Columns[4].Width = 0;
             }
-            else if (this.netCon.ProtocolVersion < 14)
+            if (this.netCon.ProtocolVersion < 14)
             {
                 this.chkConfigApi.Enabled = false;
                 this.lstUser.Columns[5].Width = 0;
             }
-            else
+            else if (this.ConnectedXRTVersion >= DataPathRegSupportedVersion)
             {
                 // With every feature supported, the width guard is removed and the NWAC column
                 // gets a visible width.
@@ -1553,13 +1553,16 @@ namespace XrtConfigurationTool.Config
         /// </summary>
         /// <param name="sender">The sender of the event</param>
         /// <param name="e">The arguments</param>
-        private void UserIdConfig_Shown(object sender, EventArgs e)
+        private async void UserIdConfig_Shown(object sender, EventArgs e)
         {
             this.SetFormEnable(false);
-            this.LoadUserList();
+            await this.LoadUserList();
             if(this.isLoadSuccessful)
             {
                 this.SetFormEnable(true);
+                // If another client's reboot is pending, the load has just put the form in the
+                // penalty box, and New stays off there.
+                this.btnNew.Enabled = !this.netCon.CachedRebootState.IsDeviceRebootPendingNonLocal;
             }
             else
             {

@@ -80,7 +80,15 @@ namespace XrtConfigurationTool.Tests
             using (SiteRunner site = SiteWith())
             using (Shown shown = Session.ConnectedMain(site))
             {
+                // While the site holds back its answer, the shown window waits with New off.
+                lock (site.Site.State)
+                {
+                    Ui.Click(shown.Main, "poolIDConfigurationToolStripMenuItem");
+                    XrtUserIdConfig loading = shown.Main.MdiChildren.OfType<XrtUserIdConfig>().Single();
+                    Assert.True(Ui.WaitFor(() => loading.Cursor == Cursors.WaitCursor && !F<Button>(loading, "btnNew").Enabled, 5000));
+                }
                 XrtUserIdConfig w = Open(shown.Main);
+                Assert.True(F<Button>(w, "btnNew").Enabled);
                 Assert.Equal(new[] { "Alpha|4|True|False|False|False|1-3|", "Bravo|2|False|False|False|False||" }, Rows(w));
                 Assert.Equal("0 Alpha", F<TextBox>(w, "txtUserId").Text + " " + F<TextBox>(w, "txtUsername").Text);
             }
@@ -121,13 +129,24 @@ namespace XrtConfigurationTool.Tests
             {
                 XrtUserIdConfig w = Open(shown.Main);
                 site.Site.State.RebootState = otherClientsRebootPending ? RebootFlags.PENDING_REBOOT : RebootFlags.NONE;
-                int[] warned = { 0 };
-                using (Reply("KEY_6", "No"))
-                using (Reply("@ControlExtentions_RebootPending", "OK", warned))
+                int[] warned = { 0 }, asked = { 0 };
+                // The refusal comes back on the save's worker thread; the list must still be rebuilt on
+                // the UI thread. The reboot prompt waits for the site's answer: a refused save asks nothing.
+                Control.CheckForIllegalCrossThreadCalls = true;
+                try
                 {
-                    F<TextBox>(w, "txtMaxTalkpaths").Text = "5";
-                    Ui.Press(w, "Save");
-                    Assert.True(Ui.WaitFor(() => site.Site.State.Events.Count > 1 && warned[0] == (otherClientsRebootPending ? 1 : 0)));
+                    using (Reply("KEY_6", "No", asked))
+                    using (Reply("@ControlExtentions_RebootPending", "OK", warned))
+                    {
+                        F<TextBox>(w, "txtMaxTalkpaths").Text = "5";
+                        Ui.Press(w, "Save");
+                        Assert.True(Ui.WaitFor(() => site.Site.State.Events.Count > 1 && warned[0] == (otherClientsRebootPending ? 1 : 0)
+                            && asked[0] == (otherClientsRebootPending ? 0 : 1)));
+                    }
+                }
+                finally
+                {
+                    Control.CheckForIllegalCrossThreadCalls = false;
                 }
                 string max = otherClientsRebootPending ? "4" : "5";
                 Assert.Equal($"0:Alpha:{max}:1-3,1:Bravo:2:", Stored(site));
@@ -140,7 +159,8 @@ namespace XrtConfigurationTool.Tests
         [InlineData("txtUsername", "Abcde1", "KEY_12")]
         [InlineData("txtUsername", "ALPHA", "KEY_14")]
         [InlineData("txtUserPassword", "1234", "KEY_9")]
-        [InlineData("txtUserPassword", "256", "")]
+        [InlineData("txtUserPassword", "256", "KEY_9")]
+        [InlineData("txtConfirmedPw", "secreT", "KEY_29")]
         [InlineData("txtMaxTalkpaths", "17", "@XrtConfigForm_KEY_1")]
         [InlineData("txtMaxTalkpaths", "many", "@XrtConfigForm_KEY_2")]
         [InlineData("txtMaxTalkpaths", "11", "KEY_11")]
@@ -160,7 +180,7 @@ namespace XrtConfigurationTool.Tests
                     Ui.Press(w, "Save");
                     Ui.WaitFor(() => false, 300);
                 }
-                string want = key == "" ? "" : key.StartsWith("@") ? string.Format(Lang(key), F<Label>(w, "label2").Text, 0, 16) : string.Format(Lang(key), 16, 17);
+                string want = key.StartsWith("@") ? string.Format(Lang(key), F<Label>(w, "label2").Text, 0, 16) : string.Format(Lang(key), 16, 17);
                 Assert.Equal(want, F<ErrorProvider>(w, "errProv").GetError(F<TextBox>(w, field)));
                 Assert.DoesNotContain(site.Site.State.Events, e => e.Contains("Saved"));
                 Assert.Equal(2, Rows(w).Length);
