@@ -187,9 +187,9 @@ namespace XrtConfigurationTool {
                     case "0": // Socket connect
                         sockArgs = new NtiSocketConnectionArgs();
                         sockArgs.Host = args[3];
-                        int p = 0;
-                        if (int.TryParse(args[4], out p)) {
-                            sockArgs.Port = p;
+                        int port = 0;
+                        if (int.TryParse(args[4], out port)) {
+                            sockArgs.Port = port;
                             autoConnectSocket = true;
                         } else {
                             MessageBox.Show(this, Translator.Lang.GetString("@Main_KEY_3"));
@@ -426,11 +426,11 @@ namespace XrtConfigurationTool {
                                 requestI18N.EncryptedPassword = lf.userArgs.EncryptedPassword;
                                 reqMsg = requestI18N;
                             } else {
-                                NnmLoginRequest requestA = new NnmLoginRequest();
-                                requestA.LoginCredentials = new EchoConnectorLoginCredentials();
-                                requestA.LoginCredentials.Username = lf.userArgs.Username;
-                                requestA.LoginCredentials.Password = lf.userArgs.EncryptedPasswordLegacy;
-                                reqMsg = requestA;
+                                NnmLoginRequest requestLegacy = new NnmLoginRequest();
+                                requestLegacy.LoginCredentials = new EchoConnectorLoginCredentials();
+                                requestLegacy.LoginCredentials.Username = lf.userArgs.Username;
+                                requestLegacy.LoginCredentials.Password = lf.userArgs.EncryptedPasswordLegacy;
+                                reqMsg = requestLegacy;
                             }
 
                             // SendWait blocks until a reply arrives. A null reply fails the
@@ -525,8 +525,8 @@ namespace XrtConfigurationTool {
             } else {
                 // The new thread only reaches the InvokeRequired check in DisplaySiteDetails and
                 // posts back, so the site details are built on the UI thread.
-                Thread PackAndGoT = new Thread(() => DisplaySiteDetails());
-                PackAndGoT.Start();
+                Thread siteDetailsThread = new Thread(() => DisplaySiteDetails());
+                siteDetailsThread.Start();
             }
             AuthorizedConnection = msg.AuthorizedConnection;
         }
@@ -991,17 +991,17 @@ namespace XrtConfigurationTool {
         /// This uses a synchronous Invoke. Enabling reads ntiNetConn, so it needs a connection
         /// object. Disabling leaves the switch item as it is.
         /// </summary>
-        private void SetMenuStatus(bool p) {
+        private void SetMenuStatus(bool enable) {
             if (this.InvokeRequired) {
                 CallInvokeWithBool d = new CallInvokeWithBool(SetMenuStatus);
-                this.Invoke(d, new object[] { p });
+                this.Invoke(d, new object[] { enable });
             } else {
-                settingsToolStripMenuItem.Enabled = p;
-                networkToolStripMenuItem.Enabled = p;
-                siteControlToolStripMenuItem.Enabled = p;
-                logsToolStripMenuItem.Enabled = p;
-                if (!p) {
-                    alertsAlarmsToolStripMenuItem.Enabled = p;
+                settingsToolStripMenuItem.Enabled = enable;
+                networkToolStripMenuItem.Enabled = enable;
+                siteControlToolStripMenuItem.Enabled = enable;
+                logsToolStripMenuItem.Enabled = enable;
+                if (!enable) {
+                    alertsAlarmsToolStripMenuItem.Enabled = enable;
                 } else {
                     alertsAlarmsToolStripMenuItem.Enabled = ntiNetConn.IsSupportsXrt15Features;
                     switchToToolStripMenuItem.Enabled = ntiNetConn.IsSupportsXrt15Features;
@@ -1746,7 +1746,7 @@ namespace XrtConfigurationTool {
         private bool CheckAccess(NtiNetMsg msg) {
             bool retVal = true;
             if (msg is NnmNak) {
-                if (((NnmNak)msg).NakReasonCode == 12) {
+                if (((NnmNak)msg).NakReasonCode == (int)NnmNak.NAK_REASONS.DL_SUPRESSED) {
                     MessageBox.Show(this, Translator.Lang.GetString("@Main_KEY_54"));
                     retVal = false;
                     Close();
@@ -2373,7 +2373,7 @@ namespace XrtConfigurationTool {
             if (frm != null) {
                 System.Windows.Forms.Button tag = frm.Tag as Button;
                 if (tag != null) {
-                    flpWindowButtons.Controls.Remove((Button)tag);
+                    flpWindowButtons.Controls.Remove(tag);
                 }
                 frm.FormClosed -= new FormClosedEventHandler(nf_FormClosed);
                 if (frm.IsDisconnectRequired) {
