@@ -19,12 +19,8 @@ namespace NnmMessaging
         // reboot, configuration, network, firmware: 20-29
         NNM_XRT_CONFIG_SAVE = 20, NNM_XRT_CONFIG_SAVE_RESP = 21, NNM_FIRMWARE_BLOCK = 22,
 
-        // backup and restore: 30-39
-
         // settings and site control windows: 40-59
         NNM_DATE_TIME_GET = 40, NNM_DATE_TIME_DATA, NNM_DATE_TIME_SET,
-
-        // logs, alerts and alarms: 60-79
 
         NNM_XRT_CHALLENGE_CONNECT = 100, NNM_XRT_CHALLENGE_REQUEST, NNM_XRT_CHALLENGE_ANSWER,
         NNM_XRT_CHALLENGE_RESPONSE, NNM_XRT_ACCESS_REQUEST, NNM_XRT_ACCESS_RESPONSE,

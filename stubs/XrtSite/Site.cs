@@ -210,7 +210,6 @@ namespace XrtSite
             {
                 NtiNetMsg reply = null;
                 HandleMaintenance(s, msg, ref reply);
-                HandleBackup(s, msg, ref reply);
                 HandleSettings(s, msg, ref reply);
                 HandleLogs(s, msg, ref reply);
                 HandleUsers(s, msg, ref reply);
@@ -250,8 +249,6 @@ namespace XrtSite
 
         // Requests of each group of windows, answered in Site.<Group>.cs; reply stays null when not handled.
         partial void HandleMaintenance(Session s, NtiNetMsg msg, ref NtiNetMsg reply);
-
-        partial void HandleBackup(Session s, NtiNetMsg msg, ref NtiNetMsg reply);
 
         partial void HandleSettings(Session s, NtiNetMsg msg, ref NtiNetMsg reply);
 
