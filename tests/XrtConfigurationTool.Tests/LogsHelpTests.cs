@@ -44,11 +44,11 @@ namespace XrtConfigurationTool.Tests
         }
 
         [Theory]
-        [InlineData("1108101562368", 3)]     // 1.2: the one-file log
-        [InlineData("1112715296969", 120)]   // the first multi-file version: three files
-        public void EventLogsShowAndSaveTheSiteLog(string ntiVersion, int events)
+        [InlineData(1108101562368UL, 3)]                       // 1.2: the one-file log
+        [InlineData(XrtSite.Site.MultiFileLogVersion, 120)]   // the first multi-file version: three files
+        public void EventLogsShowAndSaveTheSiteLog(ulong ntiVersion, int events)
         {
-            using (SiteRunner site = new SiteRunner("--nti-version", ntiVersion))
+            using (SiteRunner site = new SiteRunner("--nti-version", ntiVersion.ToString()))
             {
                 for (int i = 0; i < events; i++)
                 {
