@@ -87,11 +87,11 @@ namespace XrtConfigurationTool.Config
                 // configuration is used here.
                 if (this.netCon.Con.MsgBuilder.IsI18N)
                 {
-                    this.netCon.ConfigurationManager.LoadXrtConfigAndI18NUsers(tokenSource.Token, out config, out EchoUserFileI18N users);
+                    this.netCon.ConfigurationManager.LoadXrtConfigAndI18NUsers(tokenSource.Token, out config, out _);
                 }
                 else
                 {
-                    this.netCon.ConfigurationManager.LoadXrtConfigAndLegacyClients(tokenSource.Token, out config, out EchoUserFileLegacy clients);
+                    this.netCon.ConfigurationManager.LoadXrtConfigAndLegacyClients(tokenSource.Token, out config, out _);
                 }
             }
             catch (Exception)
