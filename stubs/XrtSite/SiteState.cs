@@ -28,7 +28,6 @@ namespace XrtSite
 
         /// <summary>What the site reports as its build: its NtiVersion's release and, from the low 16 bits, build number.</summary>
         public string BuildVersion => "XRT " + NnmNtiInfoResp.GetNtiVersionString(NtiVersion / 65536UL) + " build " + (NtiVersion & 0xFFFF);
-
         public int NtiVersionTypeNum { get; set; } = (int)Tvt.XRT;
         public int SiteId { get; set; } = 1;
         public FailoverRole Role { get; set; } = FailoverRole.None;
